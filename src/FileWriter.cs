@@ -1,0 +1,34 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System.IO;
+using FullSerializer;
+	
+/// <summary>
+/// Collects lines in memory until WriteFile flushes them; the buffer is static and shared by all
+/// callers.
+/// </summary>
+public static class FileWriter {
+    
+    private static string fileLoc  = "/Users/devuser/Clients/Studio/Project/log_unity.txt";
+    private static List<string> lines = new List<string>();
+    private static char separator = Path.DirectorySeparatorChar;
+
+    public static void ClearLines() {
+    	lines.Clear();
+    }
+
+    public static void WriteLn(string ln) {
+        lines.Add(ln);
+    }
+
+    public static void WriteFile(string file = "") {
+    	// An empty or omitted path falls back to the fixed default location.
+    	file = file == string.Empty ? fileLoc : file;
+   		File.WriteAllLines(file, lines.ToArray());
+    }
+
+    public static void WriteString(string contents, string filePath) {
+    	// filePath is relative to Assets/Resources.
+    	File.WriteAllText(Application.dataPath + separator + "Resources" + separator + filePath, contents);
+    }
+}

@@ -1,0 +1,10 @@
+using Zalvivo.Events;
+using SollaVik;
+using Zalvivo.Managers;
+
+namespace Zalvivo.EventTriggers
+{
+    public class AdvanceTutorialTrigger : MessageTrigger<CAdvanceTutorial>
+    {
+    }
+}

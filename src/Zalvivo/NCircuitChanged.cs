@@ -1,0 +1,8 @@
+namespace Zalvivo {
+    /// <summary>
+    /// Circuit has changed.
+    /// </summary>
+    public class NCircuitChanged : SollaVik.Message {
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace Zalvivo {
+    /// <summary>
+    /// NLevelBeforeUnloading message.
+    /// </summary>
+    public class NLevelBeforeUnloading : SollaVik.Message {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Zalvivo {
+    public class NUnlockLevelButton : SollaVik.Message {
+
+        /// <summary>
+        /// Sequence number of the level button to unlock.
+        /// </summary>
+        public int sequence;
+    }
+}
