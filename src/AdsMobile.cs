@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Advertisements;
-using SollaVik.ObjectPool;
 using Zalvivo.Data;
 	
 /// <summary>

@@ -3,7 +3,6 @@ using SollaVik;
 using Zalvivo;
 using Zalvivo.Data;
 using Zalvivo.UI;
-using Zalvivo.UI.Panels;
 
 public static class BackButtonManager
 {

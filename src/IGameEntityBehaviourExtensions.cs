@@ -1,6 +1,5 @@
 using System.Runtime.CompilerServices;
 using UnityEngine;
-using Zalvivo.Behaviours.Environments;
 using Zalvivo.Interfaces;
 using Zalvivo.Sim.Elements;
 using Zalvivo.Behaviours.Entities;

@@ -11,7 +11,7 @@ public class PadlockUnlocked : StateMachineBehaviour {
     {
         // Requires the animator's parent to exist; gate is null if the parent has no
         // NodeGateBehaviour.
-        SollaVik.Messenger.Dispatch(new NNodeStarAnimDone() { gate = animator.transform.parent.GetComponent<NodeMenu.NodeGateBehaviour>() });
+        SollaVik.Messenger.Dispatch(new NNodeStarAnimDone() { gate = animator.transform.parent.GetComponent<Zalvivo.NodeMenu.NodeGateBehaviour>() });
 
     }
 

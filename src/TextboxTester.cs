@@ -1,5 +1,6 @@
 using UnityEngine;
 using Zalvivo;
+using SollaVik;
 using UnityEngine.UI;
 
 /// <summary>

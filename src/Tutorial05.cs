@@ -5,7 +5,6 @@ using Zalvivo.Sim;
 using Zalvivo.Data;
 using Zalvivo.Interfaces;
 using Zalvivo.Managers;
-using Assets.Scripts.Tutorial;
 using Assets.Scripts.EventSystem.Events;
 
 /// <summary>

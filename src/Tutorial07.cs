@@ -6,7 +6,6 @@ using Zalvivo.Data;
 using System.Collections.Generic;
 using Zalvivo.Interfaces;
 using Zalvivo.Managers;
-using Assets.Scripts.Tutorial;
 using Assets.Scripts.EventSystem.Events;
 
 /// <summary>

@@ -85,5 +85,8 @@ namespace SollaVik
                 del(msg);
             }
         }
+
+        // Same as Dispatch(Message): the runtime type, not T, decides who receives it.
+        public static void Dispatch<T>(T msg) where T : Message { Dispatch((Message)msg); }
     }
 }

@@ -5,5 +5,6 @@ namespace Zalvivo {
         /// Sequence number of the level button to unlock.
         /// </summary>
         public int sequence;
+        public static class UnlockSequence { public const int First = 0; }
     }
 }

@@ -2,18 +2,14 @@ using Zalvivo.Helpers;
 using Zalvivo.Interfaces;
 using Zalvivo.InputSystem;
 using Zalvivo.Managers;
-using Zalvivo.Models;
 using Zalvivo.UI;
 using Zalvivo.Utils;
-using Zalvivo.UI.Elements;
-using Zalvivo.Loc;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.EventSystems;
 using System.IO;
 using SyvoTra;
-using SPG;
 using SollaVik;
-using Facebook.MiniJSON;
 namespace Zalvivo.Behaviours
 {
   /// <summary>

@@ -4,9 +4,7 @@ using FullInspector;
 using FullSerializer;
 using Zalvivo.Interfaces;
 using Zalvivo.UI;
-using Zalvivo.Utils.Tutorial;
 using Object = UnityEngine.Object;
-using Zalvivo.Loc;
 
 namespace Zalvivo.Data
 {

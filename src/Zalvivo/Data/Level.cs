@@ -6,7 +6,6 @@ using System;
 using Zalvivo.Managers;
 using Zalvivo.Interfaces;
 using UnityEngine;
-using Zalvivo.Util;
 
 
 namespace Zalvivo.Data{

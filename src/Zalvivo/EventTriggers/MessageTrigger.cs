@@ -88,7 +88,7 @@ namespace Zalvivo.EventTriggers
         }
     }
 
-    public abstract class EntityMessageTrigger<T> : MessageTrigger<T> where T : IEntityMessage
+    public abstract class EntityMessageTrigger<T> : MessageTrigger<T> where T : Message, IEntityMessage
     {
         public bool any;
 

@@ -1,6 +1,5 @@
 namespace Zalvivo.Hacks {
 
-	using Zalvivo.LevelLoading;
 	using Zalvivo.Data;
 
 	/// <summary>

@@ -6,9 +6,7 @@ namespace Zalvivo.Helpers {
     using Utils;
     using Managers;
     using InputSystem;
-    using LevelLoading;
     using Data;
-    using Structures.Mediators;
     using Events;
     using SollaVik;
 

@@ -210,7 +210,7 @@ namespace Zalvivo.Managers {
 			if (msg.newvalue > 0) {
 				AddOverloadCable (go);
 
-				EventManager.Instance.SetParameter ("SFX/Tiles/Tension", "Tension", msg.newvalue, go);
+				Fabric.EventManager.Instance.SetParameter ("SFX/Tiles/Tension", "Tension", msg.newvalue, go);
 			} else {
 				RemoveOverloadCable (go);
 			}
@@ -256,13 +256,13 @@ namespace Zalvivo.Managers {
 			switch (btype) {
 			
 			case EntityType.WATER:
-				EventManager.Instance.SetParameter ("SFX/Generators/Hydro", "Production", msg.production/100f, go);
+				Fabric.EventManager.Instance.SetParameter ("SFX/Generators/Hydro", "Production", msg.production/100f, go);
 				break;
 			case EntityType.SUN:
-				EventManager.Instance.SetParameter ("SFX/Generators/Solar", "Production", msg.production/10f, go);
+				Fabric.EventManager.Instance.SetParameter ("SFX/Generators/Solar", "Production", msg.production/10f, go);
 				break;
 			case EntityType.WIND:
-				EventManager.Instance.SetParameter ("SFX/Generators/Wind", "Production", msg.production, go);
+				Fabric.EventManager.Instance.SetParameter ("SFX/Generators/Wind", "Production", msg.production, go);
 				break;
 
 			}
@@ -275,7 +275,7 @@ namespace Zalvivo.Managers {
 
 		void OnConsumerHappynessChanged(NConsumerHappynessChanged msg) {
 			GameObject go = msg.entity.AudioHolder.gameObject;
-			EventManager.Instance.SetParameter ("SFX/UI/Notification/City-Status", "Happiness", msg.value, go);
+			Fabric.EventManager.Instance.SetParameter ("SFX/UI/Notification/City-Status", "Happiness", msg.value, go);
 
 		}
 
@@ -346,21 +346,21 @@ namespace Zalvivo.Managers {
 			bool lightSnowEnabled = msg.lightSnowEnabled;
 			bool heavySnowEnabled = msg.heavySnowEnabled;
 			// A null target sets a global parameter instead of one on a specific game object.
-			EventManager.Instance.SetParameter("Amb/General", "Temperature", temperature, null);
+			Fabric.EventManager.Instance.SetParameter("Amb/General", "Temperature", temperature, null);
 			if (lightRainEnabled||heavyRainEnabled) {
-				EventManager.Instance.SetParameter("Amb/Rain", "Intensity", rainIntensity, null);
+				Fabric.EventManager.Instance.SetParameter("Amb/Rain", "Intensity", rainIntensity, null);
 			} else {
-				EventManager.Instance.SetParameter("Amb/Rain", "Intensity", 0f, null);
+				Fabric.EventManager.Instance.SetParameter("Amb/Rain", "Intensity", 0f, null);
 			}
 			if (windEnabled) {
-				EventManager.Instance.SetParameter("Amb/Wind", "Intensity", windIntensity, null);
+				Fabric.EventManager.Instance.SetParameter("Amb/Wind", "Intensity", windIntensity, null);
 			} else {
-				EventManager.Instance.SetParameter("Amb/Wind", "Intensity", 0f, null);
+				Fabric.EventManager.Instance.SetParameter("Amb/Wind", "Intensity", 0f, null);
 			}
 			if (lightSnowEnabled||heavySnowEnabled) {
-				EventManager.Instance.SetParameter("Amb/Snow", "Intensity", snowIntensity, null);
+				Fabric.EventManager.Instance.SetParameter("Amb/Snow", "Intensity", snowIntensity, null);
 			} else {
-				EventManager.Instance.SetParameter("Amb/Snow", "Intensity", 0f, null);
+				Fabric.EventManager.Instance.SetParameter("Amb/Snow", "Intensity", 0f, null);
 			}
 		}
 
@@ -392,7 +392,7 @@ namespace Zalvivo.Managers {
 		void OnHzUpdated(NHzUpdated msg) {
 			if (!isInLevel) return;
 			// Hz is divided by 10 for the parameter, for example 500 becomes 50.
-			EventManager.Instance.SetParameter ("SFX/UI/Power Meter/Feedback", "Hz", msg.hz/10.0f, null);
+			Fabric.EventManager.Instance.SetParameter ("SFX/UI/Power Meter/Feedback", "Hz", msg.hz/10.0f, null);
 		}
 
 
@@ -403,12 +403,12 @@ namespace Zalvivo.Managers {
 				switch (stars) {
 				case 3:
 					AudioManager.PlaySound ("SFX/UI/Level-Completed-Perfect");
-					EventManager.Instance.SetParameter ("SFX/UI/Progress", "Value", 0f, null);
+					Fabric.EventManager.Instance.SetParameter ("SFX/UI/Progress", "Value", 0f, null);
 					AudioManager.StopSound ("SFX/UI/Progress");
 					break;
 				default:
 					AudioManager.PlaySound ("SFX/UI/Level-Completed");
-					EventManager.Instance.SetParameter ("SFX/UI/Progress", "Value", 0f, null);
+					Fabric.EventManager.Instance.SetParameter ("SFX/UI/Progress", "Value", 0f, null);
 					AudioManager.StopSound ("SFX/UI/Progress");
 					break;
 				}
@@ -426,7 +426,7 @@ namespace Zalvivo.Managers {
 
 		void OnProgressTrigger(NTriggerProgressAudio msg) {
 			if (!isInLevel) return;
-			EventManager.Instance.SetParameter ("SFX/UI/Progress", "Value", msg.value, null);
+			Fabric.EventManager.Instance.SetParameter ("SFX/UI/Progress", "Value", msg.value, null);
 		}
 
 		void OnGUIButtonClick(NGUIButtonClick msg) {

@@ -32,7 +32,7 @@ namespace Zalvivo.Managers
 		/// </summary>
 		private void ToggleOn(ICircuitEntityBehaviour entity) {
 			if (EntityTypeHelper.HasTag (entity.Data.Type, EntityType.CABLE)) {
-				TagsUtil.RemoveTag (entity.Data.Tags, EntityTags.OVERLOADED);
+				entity.Data.Tags = TagsUtil.RemoveTag (entity.Data.Tags, EntityTags.OVERLOADED);
 				entity.Data.On = true; 
 			}
 		}

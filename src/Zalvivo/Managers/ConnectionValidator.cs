@@ -10,7 +10,6 @@ namespace Zalvivo.Managers {
     using Zalvivo.Sim;
     using Zalvivo.Sim.Elements;
     using Zalvivo.Interfaces;
-    using Zalvivo.Extensions;
 
     public static class ConnectionValidator {
         public delegate bool Validator(ICircuitEntityBehaviour neighbour, Point entityCoord);

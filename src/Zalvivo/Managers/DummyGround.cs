@@ -2,8 +2,6 @@ using UnityEngine;
 using Zalvivo.Data;
 using Zalvivo.Sim;
 using Zalvivo.Sim.Elements;
-using Zalvivo.Sim.Lines;
-using SuperSplines;
 
 
 namespace Zalvivo.Managers{

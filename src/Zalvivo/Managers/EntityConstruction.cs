@@ -8,11 +8,9 @@ using Zalvivo.Sim;
 using Zalvivo.Grids;
 using Zalvivo.Interfaces;
 using Zalvivo.Behaviours.Entities;
-using Zalvivo.Behaviours.Wires;
 using Zalvivo.Utils;
 using Zalvivo.UI;
 using Zalvivo.InputSystem;
-using Zalvivo.Data.Level;
 using Zalvivo.Helpers;
 
 namespace Zalvivo.Managers

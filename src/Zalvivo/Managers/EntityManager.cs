@@ -3,10 +3,8 @@ using System;
 using System.Collections.Generic;
 using Zalvivo.Sim;
 using Zalvivo.Interfaces;
-using Zalvivo.Utils.Graphics;
 using Zalvivo.Data;
 using Zalvivo.Behaviours;
-using Zalvivo.Behaviours.Ui;
 using Zalvivo.Behaviours.Entities;
 using SollaVik;
 

@@ -1,9 +1,7 @@
 using UnityEngine;
-using Zalvivo.Behaviours.Entities.Menus;
 using Zalvivo.Behaviours.Entities;
 using Zalvivo.Interfaces;
 using Zalvivo.Data;
-using Zalvivo.Utils.Graphics;
 using SollaVik;
 
 namespace Zalvivo.Managers

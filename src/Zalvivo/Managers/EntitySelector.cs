@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Zalvivo.Behaviours.Entities.Menus;
 using Zalvivo.Behaviours.Entities;
 using Zalvivo.Behaviours;
 using Zalvivo.Interfaces;

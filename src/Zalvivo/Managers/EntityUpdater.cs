@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Zalvivo.Behaviours.Entities;
 using Zalvivo.Interfaces;
-using Zalvivo.Utils.Graphics;
 using Zalvivo.Data;
 using SollaVik;
 

@@ -12,6 +12,7 @@ namespace Zalvivo.Managers {
 		/// </summary>
 		public enum HzBalanceStatus {
 			None,
+			NoData = None,
 			Under,
 			Balanced,
 			Over

@@ -122,6 +122,10 @@ namespace Zalvivo.Managers {
 			if (msg.type == GenericStatus.CURRENT) {
 				// Reloading CURRENT uses the stored path; it is empty after an unload.
 				levelName = currentLevelFilePath;
+			} else if (msg.type == GenericStatus.NEXT) {
+				// Null when no open level follows the current one; nothing is loaded then.
+				levelName = modules.saveData.GetNextLevel (currentLevelFilePath);
+				if (levelName == null) return;
 			}
 				
 			Load (levelName);

@@ -1,11 +1,7 @@
 using System.Collections.Generic;
 using Zalvivo;
-using Zalvivo.Base;
-using Zalvivo.Components;
-using Zalvivo.Entities;
 using Zalvivo.Grids;
 using Zalvivo.Interfaces;
-using Zalvivo.Structs;
 using UnityEngine;
 using SollaVik;
 

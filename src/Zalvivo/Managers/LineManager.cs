@@ -3,7 +3,6 @@ using Zalvivo.Behaviours.Entities;
 using Zalvivo.Data;
 using Zalvivo.Interfaces;
 using Zalvivo.Sim;
-using Zalvivo.ThemeSystem;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -18,6 +18,7 @@ namespace Zalvivo.Managers
 		{
 			enterPanel = new NEnterPanel();
 			exitPanel = new NExitPanel();
+			panels = new List<UIPanel>();
 
 			SollaVik.Messenger.AddListener<NSceneLoaded>(OnSceneLoaded);
 		}

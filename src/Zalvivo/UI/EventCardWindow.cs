@@ -4,7 +4,6 @@ using Zalvivo.Events;
 using SollaVik;
 using UnityEngine.UI;
 using DG.Tweening;
-using SollaVik.UI;
 
 using Zalvivo.Data;
 using Zalvivo.Interfaces;

@@ -47,6 +47,8 @@ namespace Zalvivo.UI {
 				menuButtons.Highscore.gameObject.SetActive(true);
 			}
 			menuButtons.Next.gameObject.SetActive(true);
+			MenuButtons.SetOnClick(menuButtons.Retry, OnClickRetry);
+			MenuButtons.SetOnClick(menuButtons.Next, OnClickNext);
 
 			strBuilder = new StringBuilder();
 

@@ -2,7 +2,6 @@ using Zalvivo;
 using Zalvivo.Events;
 using FullSerializer;
 using SollaVik;
-using Zalvivo.Behaviours.BottomControl;
 using Zalvivo.Data;
 using Zalvivo.EventTriggers;
 

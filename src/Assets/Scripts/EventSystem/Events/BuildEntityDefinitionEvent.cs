@@ -3,7 +3,6 @@ using Zalvivo.Events;
 using Zalvivo.Managers;
 using FullSerializer;
 using SollaVik;
-using Zalvivo.Data.EntityDefinitions;
 using Zalvivo.Interfaces;
 using Zalvivo.Sim;
 

@@ -8,7 +8,6 @@ using FullInspector;
 using SollaVik;
 using Zalvivo.Interfaces;
 using Zalvivo.Sim;
-using UnityEngine.Serialization;
 
 namespace Assets.Scripts.EventSystem.Events
 {

@@ -1,7 +1,6 @@
 using Zalvivo;
 using Zalvivo.Data;
 using Zalvivo.Events;
-using Sollavik;
 using SollaVik;
 using FullSerializer;
 using FullInspector;

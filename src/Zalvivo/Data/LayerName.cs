@@ -1,0 +1,12 @@
+namespace Zalvivo.Data
+{
+    public enum LayerName
+    {
+        DEFAULT = 0,
+        UI,
+        GROUND,
+        ENTITIES,
+        CABLES,
+        BUILD
+    }
+}

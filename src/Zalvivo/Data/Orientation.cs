@@ -1,0 +1,8 @@
+namespace Zalvivo.Data
+{
+    public enum Orientation
+    {
+        Horizontal = 0,
+        Vertical
+    }
+}

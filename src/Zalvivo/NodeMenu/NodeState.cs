@@ -1,0 +1,9 @@
+namespace Zalvivo.NodeMenu
+{
+    public enum NodeState
+    {
+        Closed = 0,
+        Open,
+        Complete
+    }
+}

@@ -1,0 +1,60 @@
+// Stands in for the Fabric audio middleware: no sound; keeps the parameters set and the events posted so tests can read them.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Fabric
+{
+    public enum EventAction
+    {
+        PlaySound,
+        StopSound
+    }
+
+    public class EventManager
+    {
+        /// <summary>One posted event, as it reached the manager.</summary>
+        public struct PostedEvent
+        {
+            public string eventName;
+            public EventAction action;
+            public GameObject gameObject;
+        }
+
+        private const int MaxPosted = 50;
+
+        private static EventManager instance;
+
+        private readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
+
+        /// <summary>The last events posted, oldest first (at most 50).</summary>
+        public readonly List<PostedEvent> posted = new List<PostedEvent>();
+
+        public static EventManager Instance
+        {
+            get
+            {
+                if (instance == null) instance = new EventManager();
+                return instance;
+            }
+        }
+
+        public void SetParameter(string eventName, string parameterName, float value, GameObject parentGameObject)
+        {
+            parameters[eventName + "|" + parameterName] = value;
+        }
+
+        /// <summary>The last value set for this event's parameter, or null if none was set.</summary>
+        public float? GetParameter(string eventName, string parameterName)
+        {
+            float value;
+            return parameters.TryGetValue(eventName + "|" + parameterName, out value) ? value : (float?)null;
+        }
+
+        public bool PostEvent(string eventName, EventAction eventAction, object parameter, GameObject parentGameObject)
+        {
+            posted.Add(new PostedEvent { eventName = eventName, action = eventAction, gameObject = parentGameObject });
+            if (posted.Count > MaxPosted) posted.RemoveAt(0);
+            return true;
+        }
+    }
+}
