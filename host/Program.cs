@@ -54,15 +54,29 @@ namespace Host
         /// </summary>
         public static GameObject Boot(bool autoplay = false)
         {
+            // The camera rig: the level moves the rig (CameraBounds), the camera pans its anchor,
+            // and ZoomManager moves the audio listener's holder between anchor and camera.
+            GameObject rig = new GameObject("Camera Rig");
+            GameObject anchor = new GameObject("Camera Anchor");
+            anchor.transform.SetParent(rig.transform);
+            GameObject listener = new GameObject("Audio Listener");
+            listener.transform.SetParent(new GameObject("Listener Holder").transform);
+            listener.transform.parent.SetParent(anchor.transform);
+            GameObject focusPoint = new GameObject("Focus Point");
+
             GameObject camera = new GameObject("Main Camera");
             camera.tag = "MainCamera";
+            camera.transform.SetParent(anchor.transform);
             camera.AddComponent<Camera>();
             camera.AddComponent<PhysicsRaycaster>();
             camera.AddComponent<TouchInputController>();
-            camera.AddComponent<MobileTouchCamera>();
+            MobileTouchCamera touchCamera = camera.AddComponent<MobileTouchCamera>();
+            touchCamera.audioListener = listener.AddComponent<AudioListener>();
+            touchCamera.focusPoint = focusPoint.transform;
             camera.AddComponent<Antialiasing>();
             camera.AddComponent<ColorCorrectionCurves>();
             camera.AddComponent<BloomOptimized>();
+            rig.AddComponent<CameraBounds>().mobileTouchCamera = touchCamera;
 
             GameObject game = new GameObject("Game");
             game.AddComponent<SceneLoader>();

@@ -7,7 +7,7 @@ using Zalvivo.Sim.Utils;
 namespace Zalvivo.Sim
 {
     /// <summary>
-    /// The live list of elements, keyed by their posts' virtual coordinates, and the matrix the
+    /// The live list of elements, their posts at virtual grid coordinates, and the matrix the
     /// Simulator solves. Queries read the live list, so they are right straight after a change.
     /// </summary>
     public class Circuit
@@ -119,8 +119,8 @@ namespace Zalvivo.Sim
         }
 
         /// <summary>
-        /// The islands: elements joined through shared post coordinates. Grounds do not join
-        /// islands, and an island of grounds only is left out.
+        /// The islands: elements joined through shared post coordinates. Islands never join
+        /// through ground (node 0), and an island of grounds only is left out.
         /// </summary>
         public List<List<CircuitElement>> GetCircuits()
         {

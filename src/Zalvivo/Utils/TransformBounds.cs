@@ -3,13 +3,12 @@ using UnityEngine;
 namespace Zalvivo.Utils
 {
     /// <summary>
-    /// Keeps an orthographic camera's view inside world bounds along x. A drag may take it out;
+    /// Keeps its orthographic camera's view inside world bounds along x. A drag may take it out;
     /// on frames without a drag it is pulled back towards the nearest edge.
     /// </summary>
+    [RequireComponent(typeof(Camera))]
     public class TransformBounds : MonoBehaviour
     {
-        [SerializeField]
-        private Camera target;
         [SerializeField]
         private Bounds bounds;
         [SerializeField, Range(0f, 1f)]
@@ -34,13 +33,13 @@ namespace Zalvivo.Utils
 
         private void LateUpdate()
         {
-            Vector3 pos = target.transform.position;
-            float inside = ClampX(target, bounds, pos.x);
+            Vector3 pos = transform.position;
+            float inside = ClampX(GetComponent<Camera>(), bounds, pos.x);
             isOutsideBounds = inside != pos.x;
             if (isOutsideBounds && !isDragging)
             {
                 pos.x = Mathf.Lerp(pos.x, inside, pullBack);
-                target.transform.position = pos;
+                transform.position = pos;
             }
             isDragging = false;
         }

@@ -7,7 +7,7 @@ namespace Zalvivo.Sim.Elements
     /// <summary>
     /// A part of the circuit with its posts at virtual grid coordinates. Posts at the same
     /// coordinate share one node. The simulator sets the nodes, stamps the element and writes its
-    /// post voltages back; current is positive when it flows from post 0 to post 1.
+    /// post voltages back. A load's current is positive from post 0 to post 1; a source's is its value.
     /// </summary>
     public abstract class CircuitElement
     {
