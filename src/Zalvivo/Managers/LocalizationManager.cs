@@ -6,8 +6,8 @@ namespace Zalvivo.Managers
 {
     /// <summary>
     /// Sets up localization at start: the language the player chose before (stored under
-    /// "localization" by Loc.Load), or else the system language. A language override in the
-    /// defaults is applied later, when they load.
+    /// "localization" by Loc.Load), or else the system language, or else the first language of the
+    /// manifest. A language override in the defaults is applied later, when they load.
     /// </summary>
     public static class LocalizationManager
     {
@@ -20,6 +20,15 @@ namespace Zalvivo.Managers
             if (!Enum.TryParse(PlayerPrefs.GetString("localization"), out lang))
             {
                 lang = Application.systemLanguage;
+            }
+
+            // Loc.Get ignores ids that are not loaded yet, so a language must be loaded before the
+            // managers ask for their texts: without a file for this language the first one listed
+            // is used.
+            var languages = localization.GetLanguages();
+            if (Array.Find(languages, def => def.language == lang) == null && languages.Length > 0)
+            {
+                lang = languages[0].language;
             }
 
             localization.Load(lang);

@@ -38,7 +38,8 @@ namespace Zalvivo.Utils
             isOutsideBounds = inside != pos.x;
             if (isOutsideBounds && !isDragging)
             {
-                pos.x = Mathf.Lerp(pos.x, inside, pullBack);
+                // Snaps the last hundredth, which a lerp alone would never cover.
+                pos.x = Mathf.Abs(inside - pos.x) < .01f ? inside : Mathf.Lerp(pos.x, inside, pullBack);
                 transform.position = pos;
             }
             isDragging = false;
