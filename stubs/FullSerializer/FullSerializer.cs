@@ -188,7 +188,7 @@ namespace FullSerializer
             Type[] dictArgs = GenericArgs(type, typeof(IDictionary<,>));
             if (dictArgs != null) return WriteDictionary((IEnumerable)value, dictArgs[0], dictArgs[1]);
             Type[] listArgs = GenericArgs(type, typeof(IList<>));
-            if (listArgs != null) return WriteList((IList)value, listArgs[0]);
+            if (listArgs != null) return WriteList((IEnumerable)value, listArgs[0]);
 
             var obj = new JObject();
             if (type != (Nullable.GetUnderlyingType(declared) ?? declared)) obj["$type"] = type.FullName;
@@ -250,7 +250,7 @@ namespace FullSerializer
             return new JObject { ["keys"] = keys };
         }
 
-        private static JToken WriteList(IList list, Type elementType)
+        private static JToken WriteList(IEnumerable list, Type elementType)
         {
             var array = new JArray();
             foreach (object item in list) array.Add(Write(item, elementType));
@@ -314,9 +314,12 @@ namespace FullSerializer
             Type[] listArgs = GenericArgs(existing != null ? existing.GetType() : type, typeof(IList<>));
             if (listArgs != null)
             {
-                var list = (IList)(existing ?? Create(type));
-                list.Clear();
-                foreach (JToken item in Expect<JArray>(token, type)) list.Add(Read(item, listArgs[0], null));
+                // Through ICollection<T>: a list type may implement only the generic interfaces.
+                object list = existing ?? Create(type);
+                Type collection = typeof(ICollection<>).MakeGenericType(listArgs[0]);
+                collection.GetMethod("Clear").Invoke(list, null);
+                MethodInfo add = collection.GetMethod("Add");
+                foreach (JToken item in Expect<JArray>(token, type)) add.Invoke(list, new[] { Read(item, listArgs[0], null) });
                 return list;
             }
 

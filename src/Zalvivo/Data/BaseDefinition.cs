@@ -145,6 +145,10 @@ namespace Zalvivo.Data
       set
       {
         EntityTags oldTags = _tags;
+        // Unchanged tags leave the entity as it is; without this, reconnecting a cable (which
+        // clears OVERLOADED and switches it on) would switch it off and on without end.
+        if (oldTags == value)
+          return;
         _tags = value;
         bool newOnValue = false;
         // Breakdown messages are sent only when the BROKEN bit changes. Breaking shows the
