@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using SollaVik;
-using Fabric;
 using Zalvivo.Data;
 using Zalvivo.UI;
 

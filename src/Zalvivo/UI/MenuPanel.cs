@@ -4,7 +4,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Text;
-using Fabric;
 using SollaVik;
 using SA.Common.Pattern;
 using Zalvivo.Data;
