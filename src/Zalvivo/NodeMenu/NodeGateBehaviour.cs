@@ -67,8 +67,7 @@ namespace Zalvivo.NodeMenu
         }
 
         /// <summary>
-        /// Sets the count outright rather than adding to it; an opened gate lights up even when not
-        /// complete.
+        /// Sets the count outright rather than adding to it; an opened gate lights up once complete.
         /// </summary>
         public void AddStars(int num)
         {
@@ -78,7 +77,7 @@ namespace Zalvivo.NodeMenu
             if (IsComplete())
                 Unlock(false);
 
-            if (opened)
+            if (opened && IsComplete())
                 OpenGate();
         }
 
