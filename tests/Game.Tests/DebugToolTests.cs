@@ -19,10 +19,10 @@ namespace Game.Tests
             GameOverPanel end = Make<GameOverPanel>(screen, p => p.type = UIPanelType.GAME_OVER);
             Button cheat = Make<BtnCheat>().GetComponent<Button>();
             ModuleRefs modules = Boot();
-            Messenger.Dispatch(new CLoadLevel("01_02_coast", GenericStatus.CUSTOM, false));
+            Messenger.Dispatch(new CLoadLevel("01_01_village", GenericStatus.CUSTOM, false));
 
             cheat.onClick.Invoke();
-            Assert.Equal(3, modules.saveData.GetLevelScore("01_02_coast").best.stars);
+            Assert.Equal(3, modules.saveData.GetLevelScore("01_01_village").best.stars);
             Assert.True(end.Visible);
         }
 
@@ -33,8 +33,8 @@ namespace Game.Tests
             ModuleRefs modules = Boot();
             Func<NEnterPanel> entered = Last<NEnterPanel>();
 
-            debugger.CompleteLevel("01_02_coast", 2);
-            Assert.Equal(2, modules.saveData.GetLevelScore("01_02_coast").best.stars);
+            debugger.CompleteLevel("01_01_village", 2);
+            Assert.Equal(2, modules.saveData.GetLevelScore("01_01_village").best.stars);
             Assert.Equal(UIPanelType.MENU, entered().type);
         }
 
@@ -59,7 +59,8 @@ namespace Game.Tests
             FPSCounter.Add();
             Assert.NotNull(GameObject.Find("FPSCounter(Clone)"));
             Assert.NotNull(Camera.main.GetComponent<GUILayer>());
-            Make<TestFPSCounter>();
+            TestFPSCounter counter = Make<TestFPSCounter>();
+            Assert.NotNull(((GUIStyle)Serialized(counter, "style")).normal.background);
             Step(1);
             Assert.DoesNotContain("Exception", Errors);
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using SollaVik;
 using UnityEngine;
 using Xunit;
@@ -104,6 +105,58 @@ namespace Game.Tests
             card.title = Widget<Text>(window, "Title");
             card.body = Widget<Text>(window, "Body");
             return card;
+        }
+
+        /// <summary>
+        /// The UI scene's notification panel with a window prefab holding the widgets the window
+        /// reads, built by UIManager's Init call.
+        /// </summary>
+        protected static NotificationPanel Notifications()
+        {
+            GameObject prefab = new GameObject("NotificationWindow");
+            prefab.AddComponent<RectTransform>();
+            prefab.SetActive(false);
+            NotificationWindow window = prefab.AddComponent<NotificationWindow>();
+            window.textField = Widget<Text>(prefab, "Text");
+            window.icon = Widget<Image>(prefab, "Icon");
+            window.Rotation = Widget<RectTransform>(prefab, "Rotation");
+            window.Content = Widget<RectTransform>(prefab, "Content");
+            window.Padding = new RectOffset();
+            window.iconContainer = Widget<CanvasGroup>(prefab, "IconContainer");
+            window.DefaultIcon = Widget<RectTransform>(prefab, "DefaultIcon");
+            window.ProducerIcon = Widget<RectTransform>(prefab, "ProducerIcon");
+            window.producerArrow = Widget<RectTransform>(prefab, "ProducerArrow");
+            window.producerTextContainer = Widget<RectTransform>(prefab, "ProducerText");
+            foreach (string field in new[] { "mainValueText", "decimalValueText", "noDecimalValueText" })
+                typeof(NotificationWindow).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(window, Widget<Text>(prefab, field));
+            typeof(NotificationWindow).GetField("hzDisplay", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(window, Widget<Image>(prefab, "HzDisplay"));
+            window.iconOnly = Icon(prefab, "IconOnly");
+            window.Progress = Icon(prefab, "Progress");
+            window.ProgressWithIcon = Icon(prefab, "ProgressWithIcon");
+            window.selectButton = Widget<Button>(prefab, "SelectButton").gameObject.AddComponent<SelectBtn>();
+
+            GameObject go = new GameObject("NotificationPanel");
+            go.AddComponent<RectTransform>();
+            go.AddComponent<CanvasScaler>();
+            NotificationPanel panel = go.AddComponent<NotificationPanel>();
+            panel.windowPrefab = prefab;
+            panel.Init();
+            return panel;
+        }
+
+        private static IconVisualization Icon(GameObject parent, string name)
+        {
+            IconVisualization icon = Widget<IconVisualization>(parent, name);
+            icon.colorObjects = new Image[0];
+            icon.icon = Widget<Image>(icon.gameObject, "Icon");
+            icon.progressBar = Widget<Image>(icon.gameObject, "Bar");
+            return icon;
+        }
+
+        /// <summary>The notification window shown for the entity, if any.</summary>
+        protected static NotificationWindow WindowOf(NotificationPanel panel, IGameEntityBehaviour entity)
+        {
+            return panel.GetComponentsInChildren<NotificationWindow>().FirstOrDefault(w => w.owner == entity && w.gameObject.activeSelf);
         }
 
         protected static T Widget<T>(GameObject parent, string name) where T : Component

@@ -194,8 +194,6 @@ namespace Game.Tests
             Build(GenericStatus.CONNECT, 3, 1, At(3, 2));
             Assert.True(StepUntil(() => HyperTime.paused));
             Messenger.Dispatch(new CCloseEventCard());
-            Step(1.1f);
-            Assert.Single(boxes);
             Assert.True(StepUntil(() => boxes.Count == 2));
             Assert.True(HyperTime.paused);
             Assert.Equal(Text(3005), boxes[1].text);

@@ -29,7 +29,7 @@ namespace UnityEngine
 
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
-        /// <summary>A prefab if there is one at the path, else a text asset, else null.</summary>
+        /// <summary>A prefab if there is one at the path, else a texture for an image, else a text asset, else null.</summary>
         public static Object Load(string path) { return Load(path, null); }
 
         public static T[] LoadAll<T>(string path) where T : Object
@@ -64,6 +64,8 @@ namespace UnityEngine
             if (cache.TryGetValue(key, out Object cached) && cached != null) return cached;
             Object asset = null;
             string full = Path.Combine(Root, path);
+            // An image is a texture: a blank placeholder, since nothing is drawn.
+            if (type == null && File.Exists(full + ".png")) type = typeof(Texture2D);
             if ((type == null || type.IsAssignableFrom(typeof(GameObject))) && File.Exists(full + ".prefab"))
             {
                 asset = LoadPrefab(full + ".prefab");
