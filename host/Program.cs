@@ -67,6 +67,9 @@ namespace Host
             GameObject camera = new GameObject("Main Camera");
             camera.tag = "MainCamera";
             camera.transform.SetParent(anchor.transform);
+            // It looks down on the board from above.
+            camera.transform.localPosition = new Vector3(0, 20, -20);
+            camera.transform.localRotation = Quaternion.Euler(45, 0, 0);
             camera.AddComponent<Camera>();
             camera.AddComponent<PhysicsRaycaster>();
             camera.AddComponent<TouchInputController>();

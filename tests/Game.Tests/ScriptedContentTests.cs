@@ -11,6 +11,8 @@ using Zalvivo.Interfaces;
 using Zalvivo.Managers;
 using Zalvivo.Sim;
 using Zalvivo.UI;
+using Zalvivo.InputSystem;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Game.Tests
@@ -67,6 +69,13 @@ namespace Game.Tests
             var query = new QCurrencyAvailable { type = CurrencyType.WORKER };
             Messenger.Dispatch(query);
             return query.amount;
+        }
+
+        protected static string Text(int id)
+        {
+            string text = null;
+            Loc.Get(id, str => text = str);
+            return text;
         }
 
         protected float Progress { get { return modules.scoreManager.Progress * 100; } }
@@ -169,8 +178,8 @@ namespace Game.Tests
     }
 
     /// <summary>
-    /// The scripted levels of world 02 played through: timeline entries, message triggers, repairs
-    /// and the event card.
+    /// The scripted levels of world 02 played through: timeline entries, message triggers, repairs,
+    /// the event card, notification windows and opinions, line pulses and camera focus.
     /// </summary>
     public class ScriptedContentTests : LevelTest
     {
@@ -444,6 +453,81 @@ namespace Game.Tests
             Assert.Equal(EntityType.CONSUMER | EntityType.SMALL, At(3, 2).Data.Type);
             Assert.Equal(EntityType.CONSUMER | EntityType.MEDIUM, At(4, 1).Data.Type);
             Assert.Equal(5f, ((IConsumer)At(4, 1)).Data.Consumption);
+        }
+
+        [Fact]
+        public void NotificationWindowsFollowTheStateOfTheirEntityAndShowOpinions()
+        {
+            modules = Boot();
+            NotificationPanel panel = Notifications();
+            var repairs = All<NRepairJobUpdated>();
+            var opened = Last<NNotificationOpen>();
+            Play("02_01_breakdown");
+            ICircuitEntityBehaviour line = At(2, 1), village = At(4, 1);
+
+            // 10 %: the broken line gets a wrench, and the village, out of power, its own window.
+            Assert.True(StepUntil(() => repairs.Count == 1));
+            Assert.Equal(EntityNotificationType.BREAKDOWN, WindowOf(panel, line).notificationType);
+            Assert.Equal("IconWrench", WindowOf(panel, line).icon.sprite.name);
+            Assert.True(StepUntil(() => WindowOf(panel, village) != null));
+            Assert.Equal(EntityNotificationType.POWER_SHORTAGE, WindowOf(panel, village).notificationType);
+
+            // Repaired, both windows go.
+            Assert.True(StepUntil(() => repairs.Count == 2));
+            Assert.Null(WindowOf(panel, line));
+            Assert.True(StepUntil(() => WindowOf(panel, village) == null, 1.5f));
+
+            // At the next breakdown the player has been idle long enough: the village complains.
+            Assert.True(StepUntil(() => opened() != null));
+            Assert.Same(village, opened().entity);
+            NotificationWindow window = WindowOf(panel, village);
+            Assert.Contains(window.textField.text, Enumerable.Range(2017, 9).Select(Text));
+            // Its button selects the village as the player would.
+            Step(Frame);
+            window.selectButton.GetComponent<Button>().onClick.Invoke();
+            Assert.Same(village, EntitySelector.CurrentlySelected);
+
+            // An overload shows the wrench with its text, until it is cleared.
+            Messenger.Dispatch(new NEntityNotification { entity = line, type = EntityNotificationType.OVERLOADED, show = true });
+            Assert.Equal(Text(2033), WindowOf(panel, line).textField.text);
+            Messenger.Dispatch(new NEntityNotification { entity = line, type = EntityNotificationType.OVERLOADED, show = false });
+            Step(0.3f);
+            Assert.Null(WindowOf(panel, line));
+        }
+
+        [Fact]
+        public void APulseWalksAPoweredLineAndTheCameraZoomsAndFocuses()
+        {
+            var zoomed = Last<NCameraZoomChange>();
+            var focused = Last<NFocusedEntityChanged>();
+            Play("02_01_breakdown");
+            Step(Frame);
+            Transform pulse = modules.level.root.Find("Pulse");
+            Assert.True(pulse.gameObject.activeSelf);
+            float start = pulse.position.x;
+            Step(0.5f);
+            Assert.True(pulse.position.x > start);
+            Assert.InRange(pulse.position.x, World(1, 1).x, World(4, 1).x);
+
+            // The first line breaks: the pulse is returned once its leg ends.
+            Assert.True(StepUntil(() => At(2, 1).Data.Tags.HasTag(EntityTags.BROKEN)));
+            Step(1);
+            Assert.False(pulse.gameObject.activeSelf);
+
+            // The level-loaded trigger's CZoomToCoord has taken the camera to the village (its
+            // anchor a tile left and up of a consumer it looks at) and zoomed in.
+            Vector3 offset = modules.mobileTouchCamera.transform.parent.position - World(4, 1);
+            Assert.Equal(-1, offset.x, 2);
+            Assert.Equal(1, offset.z, 2);
+            Assert.True(zoomed().cameraZoom > 0.3f);
+
+            // A double tap on the village zooms in and focuses it.
+            var tap = new PointerEventData(EventSystem.current) { clickCount = 2 };
+            tap.pointerCurrentRaycast = new RaycastResult { gameObject = At(4, 1).GetGameObject(), worldPosition = World(4, 1) };
+            InputModes.Instance.OnPointerClick(tap);
+            Assert.True(StepUntil(() => focused() != null, 5));
+            Assert.Same(At(4, 1), focused().entity);
+            Assert.Equal(CameraZoomLevel.DETAIL, modules.zoomManager.ZoomLevel);
         }
     }
 }

@@ -41,13 +41,6 @@ namespace Game.Tests
             return parent.GetComponent<RectTransform>() ?? parent.gameObject.AddComponent<RectTransform>();
         }
 
-        private static string Text(int id)
-        {
-            string text = null;
-            Loc.Get(id, str => text = str);
-            return text;
-        }
-
         private T Tutorial<T>() where T : TutorialBase
         {
             return modules.level.root.Find("Tutorial").GetComponentInChildren<T>();

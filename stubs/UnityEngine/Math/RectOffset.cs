@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.RectOffset.
 namespace UnityEngine
 {
+    [System.Serializable]
     public class RectOffset
     {
         public int left;
