@@ -45,6 +45,7 @@ namespace Host
                     Thread.Sleep(wait);
                 }
             }
+            Application.Quit();
             return 0;
         }
 

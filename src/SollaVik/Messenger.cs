@@ -86,7 +86,13 @@ namespace SollaVik
             }
         }
 
-        // Same as Dispatch(Message): the runtime type, not T, decides who receives it.
-        public static void Dispatch<T>(T msg) where T : Message { Dispatch((Message)msg); }
+        /// <summary>
+        /// Same as Dispatch(Message): the runtime type, not T, decides who receives it.
+        /// </summary>
+        /// <param name="msg">Message.</param>
+        public static void Dispatch<T>(T msg) where T : Message
+        {
+            Dispatch((Message)msg);
+        }
     }
 }

@@ -5,6 +5,12 @@ namespace Zalvivo {
         /// Sequence number of the level button to unlock.
         /// </summary>
         public int sequence;
-        public static class UnlockSequence { public const int First = 0; }
+
+        /// <summary>
+        /// Sequence numbers of the level buttons.
+        /// </summary>
+        public static class UnlockSequence {
+            public const int First = 0;
+        }
     }
 }

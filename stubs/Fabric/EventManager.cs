@@ -1,4 +1,4 @@
-// Stands in for the Fabric audio middleware: no sound; keeps the parameters set and the events posted so tests can read them.
+// Stands in for the Fabric audio middleware: no sound; keeps the events posted so tests can read them.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -24,8 +24,6 @@ namespace Fabric
 
         private static EventManager instance;
 
-        private readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
-
         /// <summary>The last events posted, oldest first (at most 50).</summary>
         public readonly List<PostedEvent> posted = new List<PostedEvent>();
 
@@ -38,16 +36,9 @@ namespace Fabric
             }
         }
 
+        /// <summary>No sound is played, so a parameter changes nothing.</summary>
         public void SetParameter(string eventName, string parameterName, float value, GameObject parentGameObject)
         {
-            parameters[eventName + "|" + parameterName] = value;
-        }
-
-        /// <summary>The last value set for this event's parameter, or null if none was set.</summary>
-        public float? GetParameter(string eventName, string parameterName)
-        {
-            float value;
-            return parameters.TryGetValue(eventName + "|" + parameterName, out value) ? value : (float?)null;
         }
 
         public bool PostEvent(string eventName, EventAction eventAction, object parameter, GameObject parentGameObject)

@@ -42,7 +42,6 @@ namespace FullSerializer
     public enum fsMemberSerialization
     {
         OptIn,
-        OptOut,
         Default
     }
 

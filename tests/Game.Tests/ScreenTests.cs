@@ -154,7 +154,14 @@ namespace Game.Tests
             Messenger.AddListener<NDefaultDataLoaded>(msg => msg.data.playableLevelsCap = 4);
             List<int> unlocks = new List<int>();
             Messenger.AddListener<NUnlockLevelButton>(msg => unlocks.Add(msg.sequence));
-            MenuPanel menu = Panel<MenuPanel>(UIPanelType.MENU, m => { m.levelsPerGrid = 2; m.scrollView.content = Make<RectTransform>(m.transform); });
+            MenuPanel menu = Panel<MenuPanel>(UIPanelType.MENU, m =>
+            {
+                m.levelsPerGrid = 2;
+                m.scrollView.content = Make<RectTransform>(m.transform);
+                m.levelPrefab.scoreImages = new LoadLevelButton.StarImage[3];
+                for (int i = 0; i < 3; i++)
+                    m.levelPrefab.scoreImages[i] = new LoadLevelButton.StarImage { active = Make<Image>(m.levelPrefab.transform), inactive = Make<Image>(m.levelPrefab.transform) };
+            });
             modules = Boot();
 
             LoadLevelButton[] buttons = menu.gridContainer.GetComponentsInChildren<LoadLevelButton>();
@@ -178,9 +185,29 @@ namespace Game.Tests
             Assert.True(buttons[3].activeButton.activeSelf);
             Assert.False(buttons[3].lockedButton.activeSelf);
             Assert.Equal(new[] { 0, 1 }, unlocks);
+            // Each button shows its own best stars on its own images: three on the first, one on the last.
+            Assert.All(buttons, b => Assert.All(b.scoreImages, star => Assert.True(star.active.transform.IsChildOf(b.transform))));
+            Assert.True(buttons[0].scoreImages[2].active.gameObject.activeSelf);
+            Assert.True(buttons[3].scoreImages[0].active.gameObject.activeSelf);
+            Assert.False(buttons[3].scoreImages[1].active.gameObject.activeSelf);
+            Assert.True(buttons[3].scoreImages[1].inactive.gameObject.activeSelf);
 
             Messenger.Dispatch(new CScrollMainMenu { position = new Vector2(0, 250) });
             Assert.Equal(new Vector2(0, 250), menu.scrollContent.anchoredPosition);
+        }
+
+        [Fact]
+        public void IdleOnTheMenuScrollsItBackToTheTop()
+        {
+            Func<NDefaultDataLoaded> defaults = Last<NDefaultDataLoaded>();
+            MenuPanel menu = Panel<MenuPanel>(UIPanelType.MENU);
+            Boot();
+            Messenger.Dispatch(new CScrollMainMenu { position = new Vector2(0, 250) });
+
+            for (float t = 0; t <= defaults().data.returnToMenuSeconds; t++) Engine.RunFrame(1);
+
+            Assert.Equal(Vector2.zero, menu.scrollContent.anchoredPosition);
+            Assert.DoesNotContain("Exception", Errors);
         }
 
         [Fact]
@@ -238,7 +265,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void StartScreenPausesGameTimeUntilItsPlayButton()
+        public void StartScreenNamesTheLevelAndPausesGameTimeUntilItsPlayButton()
         {
             Panel<DefaultPanel>(UIPanelType.DEFAULT);
             PausePanel pause = Panel<PausePanel>(UIPanelType.MENU_PAUSE, p => p.menuButtons.Start.gameObject.AddComponent<BtnDefaultPanel>());
@@ -246,6 +273,8 @@ namespace Game.Tests
             LoadLevel();
 
             Assert.True(pause.Visible);
+            Assert.Equal("Village", pause.levelName.text);
+            Assert.Equal("Bring power from the river to the village.", pause.levelDescription.text);
             Assert.True(pause.menuButtons.Start.gameObject.activeSelf);
             Assert.Equal(BackButtonManager.State.START, BackButtonManager.state);
             float time = HyperTime.time;

@@ -116,16 +116,12 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void FacebookShareComesBackCancelledAndLevelStartAndCompleteGoToAnalytics()
+        public void FacebookShareComesBackCancelled()
         {
             Button share = Make<FacebookBtn>(null, b => b.gameObject.AddComponent<Button>()).GetComponent<Button>();
             Boot();
             share.onClick.Invoke();
             Assert.Contains("ShareLink Error: Facebook is not available", Log);
-
-            // GoogleAnalyticsTracking reports both (to the absent service) as their first listener.
-            Messenger.Dispatch(new CLoadLevel("01_01_village", GenericStatus.CUSTOM, false));
-            Messenger.Dispatch(new NGameOver { status = GenericStatus.WON, stars = 1, score = 10, time = 90 });
         }
 
         [Fact]

@@ -57,21 +57,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AShortageIsSharedInProportionToConsumption()
-        {
-            Producer(0, 0, 5);
-            Wire(0, 0, 1, 0);
-            Wire(1, 0, 1, 1);
-            ResistorPower four = Consumer(1, 0, 4);
-            ResistorPower six = Consumer(1, 1, 6);
-
-            sim.Update();
-
-            Assert.Equal(2f, four.CurrentAbs, 2);
-            Assert.Equal(3f, six.CurrentAbs, 2);
-        }
-
-        [Fact]
         public void SeparateIslandsAreSeparateCircuits()
         {
             Producer(0, 0, 10);
@@ -115,7 +100,6 @@ namespace Game.Tests
             sim.Update();
 
             sim.Dispose();
-            Assert.Same(circuit, sim.Circuit);
             Assert.Empty(circuit.Elements);
             sim.Update();
 

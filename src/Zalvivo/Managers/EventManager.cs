@@ -33,7 +33,7 @@ namespace Zalvivo.Managers {
             _toRemove.Clear();
             _toAdd.Clear();
 
-            if (modules.level == null)
+            if (modules.level == null || eventList == null)
                 return;
 
             modules.level.OnUpdate -= Update;

@@ -385,7 +385,7 @@ namespace UnityEngine
         };
 
         /// <summary>Copies instance fields the way the engine's serializer would: values, strings, engine objects
-        /// (remapped into the clone), arrays and lists (new containers), [Serializable] classes (deep). Other classes,
+        /// (remapped into the clone), arrays and lists (new containers), [Serializable] classes and structs (deep). Other classes,
         /// delegates, readonly and [NonSerialized] fields keep the copy's own value.</summary>
         private static void CopyFields(object from, object to, Dictionary<Object, Object> map, int depth)
         {
@@ -400,7 +400,7 @@ namespace UnityEngine
         private static bool TryCopy(object value, Dictionary<Object, Object> map, int depth, out object result)
         {
             result = value;
-            if (value == null || value is string || value.GetType().IsValueType) return true;
+            if (value == null || value is string || value.GetType().IsValueType && !IsSerializableStruct(value.GetType())) return true;
             if (value is Object o) { if (map.TryGetValue(o, out Object m)) result = m; return true; }
             if (value is Array a)
             {
@@ -422,6 +422,9 @@ namespace UnityEngine
             CopyFields(value, result, map, depth + 1);
             return true;
         }
+
+        private static bool IsSerializableStruct(Type type) =>
+            !type.IsPrimitive && !type.IsEnum && type.IsDefined(typeof(SerializableAttribute), false) && type.Assembly != typeof(object).Assembly;
 
         // ---- coroutines and invokes ----
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.AnimationCurve, Keyframe and WrapMode: cubic Hermite between keys, clamped outside them.
+// Stand-in for UnityEngine.AnimationCurve and Keyframe: cubic Hermite between keys, clamped outside them.
 using System;
 
 namespace UnityEngine
@@ -13,17 +13,13 @@ namespace UnityEngine
             this.value = value;
             this.inTangent = inTangent;
             this.outTangent = outTangent;
-            tangentMode = 0;
         }
 
         public float time { get; set; }
         public float value { get; set; }
         public float inTangent { get; set; }
         public float outTangent { get; set; }
-        public int tangentMode { get; set; }
     }
-
-    public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 
     [Serializable]
     public class AnimationCurve
@@ -32,10 +28,6 @@ namespace UnityEngine
 
         public AnimationCurve() { }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-        /// <summary>Kept as set (the data carries them); evaluation always clamps.</summary>
-        public WrapMode preWrapMode { get; set; }
-        public WrapMode postWrapMode { get; set; }
 
         /// <summary>A copy, sorted by time.</summary>
         public Keyframe[] keys

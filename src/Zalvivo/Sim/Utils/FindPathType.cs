@@ -2,9 +2,6 @@ namespace Zalvivo.Sim.Utils
 {
     public enum FindPathType
     {
-        INDUCT,
-        VOLTAGE,
-        SHORT,
-        CAP_V
+        INDUCT
     }
 }
