@@ -76,10 +76,6 @@ namespace SollaVik
                 return this;
             }
 
-            // Unloaders run on the old texts before they are overwritten. The cache itself is
-            // never cleared, so ids missing from the new file keep their old text.
-            UnloadCache();
-
             var def = manifest.GetDefinition(lang);
 
             if(def == null) 
@@ -87,6 +83,10 @@ namespace SollaVik
                 D.Warn("Missing language file for", lang);
                 return this;
             }
+
+            // Unloaders run on the old texts before they are overwritten. The cache itself is
+            // never cleared, so ids missing from the new file keep their old text.
+            UnloadCache();
 
             var locals = LoadFile<Locals>(def.file);
 

@@ -55,10 +55,13 @@ namespace Game.Tests
             Assert.NotEqual("Play", norwegian);
             Assert.Equal("Norwegian", PlayerPrefs.GetString("localization"));
 
-            // A language the manifest does not list warns and keeps the current one.
+            // A language the manifest does not list warns and keeps the current one, unloading nothing.
+            int unloaded = 0;
+            Loc.instance.OnUnload(id => true, text => unloaded++);
             Loc.Load(SystemLanguage.German);
             Assert.Equal(SystemLanguage.Norwegian, Loc.currentLanguage.language);
             Assert.Equal(norwegian, label.text);
+            Assert.Equal(0, unloaded);
 
             ResetStatics();
             PlayerPrefs.SetString("localization", "Norwegian");
