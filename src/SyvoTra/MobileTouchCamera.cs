@@ -71,8 +71,8 @@ namespace SyvoTra {
 					Cam.orthographicSize = value;
 				} else {
 					Cam.fieldOfView = value;
-					DispatchZoomEvent();
 				}
+				DispatchZoomEvent();
 			}
 		}
 
@@ -627,7 +627,7 @@ namespace SyvoTra {
 			isDraggingSceneObject = true;
 		}
 
-		private UnityEventWithRaycastHit OnPickItem;
-		private UnityEventWithRaycastHit2D OnPickItem2D;
+		[SerializeField] private UnityEventWithRaycastHit OnPickItem;
+		[SerializeField] private UnityEventWithRaycastHit2D OnPickItem2D;
 	}
 }

@@ -98,9 +98,13 @@ namespace Game.Tests
             Assert.Equal(3, Currency(CurrencyType.TRANSMISSION_TOWER_SMALL));
             Assert.Equal("01_01_village", modules.level.CurrentLevel.levelName);
 
+            // An orthographic camera tells of the zoom that a load sets too.
+            var zoomed = Last<NCameraZoomChange>();
+            modules.mobileTouchCamera.Cam.orthographic = true;
             Messenger.Dispatch(new CLoadLevel(null, GenericStatus.NEXT));
             Step(Frame);
             Assert.Equal("01_02_coast", modules.level.CurrentLevel.levelName);
+            Assert.Equal(0.2f, zoomed().cameraZoom, 3);
             Assert.NotNull(At<SwedenBehaviour>(5, 0));
             Assert.Null(At<ProducerBehaviour>(0, 1));
 
