@@ -225,6 +225,8 @@ public class NotificationWindow : UIBehaviour, ISelectHandler, IPointerClickHand
 
         Messenger.RemoveListener<NFocusedEntityChanged>(OnFocusChange);
         Messenger.RemoveListener<CSetNotificationIconAlpha>(OnSetIconAlpha);
+
+        Messenger.RemoveListener<NDeletedEntity>(OnEntityDeleted);
     }
 
     private void setupIconNotifiction(NotificationManager.NotificationSettings settings)
@@ -370,7 +372,8 @@ public class NotificationWindow : UIBehaviour, ISelectHandler, IPointerClickHand
 
     void OnEntityDeleted(NDeletedEntity msg)
     {
-        Close();
+        if (msg.entity == owner)
+            Close();
     }
 
 
@@ -451,7 +454,7 @@ public class NotificationWindow : UIBehaviour, ISelectHandler, IPointerClickHand
     private void SetValueText()
     {
         float production = owner.Data.Type.HasTag(EntityType.SWEDEN) ? (owner as SwedenBehaviour).Data.PotentialProduction : (owner as IProducer).Data.PotentialProduction;
-        string valuestring = (production / 10).ToString("0.0");
+        string valuestring = (production / 10).ToString("0.0", System.Globalization.CultureInfo.InvariantCulture);
         string[] valuestringparts = valuestring.Split('.');
         string topValue = valuestringparts[0];
         string decimalValue = valuestringparts.Length > 1 ? valuestringparts[1] : "0";
