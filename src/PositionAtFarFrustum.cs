@@ -19,6 +19,12 @@ public class PositionAtFarFrustum : MonoBehaviour
 		Messenger.AddListener<NCameraZoomChange>(OnCamZoomChange);
 	}
 
+	void OnDestroy()
+	{
+		Messenger.RemoveListener<NCameraPositionChange>(OnCamPosChange);
+		Messenger.RemoveListener<NCameraZoomChange>(OnCamZoomChange);
+	}
+
 	void OnCamPosChange(NCameraPositionChange msg)
 	{
 		UpdatePlane();
