@@ -32,8 +32,8 @@ public class ScrolRectSimpleSnap : MonoBehaviour, IPointerUpHandler, IPointerDow
 
     private void Snap()
     {
-        // A negative step count turns snapping off; 0 would divide by zero.
-        if (snapSteps < 0)
+        // A step count of 0 or less turns snapping off; 0 would divide by zero.
+        if (snapSteps <= 0)
         {
             return;
         }

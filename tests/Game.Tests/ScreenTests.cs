@@ -194,6 +194,13 @@ namespace Game.Tests
 
             Messenger.Dispatch(new CScrollMainMenu { position = new Vector2(0, 250) });
             Assert.Equal(new Vector2(0, 250), menu.scrollContent.anchoredPosition);
+
+            // Released with snapping set to no steps, the scroll view stays where it was let go.
+            ScrolRectSimpleSnap snap = menu.scrollView.gameObject.AddComponent<ScrolRectSimpleSnap>();
+            snap.snapSteps = 0;
+            menu.scrollView.verticalNormalizedPosition = 0.6f;
+            snap.OnPointerUp(new PointerEventData(EventSystem.current));
+            Assert.Equal(0.6f, menu.scrollView.verticalNormalizedPosition);
         }
 
         [Fact]
