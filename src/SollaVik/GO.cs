@@ -21,9 +21,9 @@ namespace SollaVik
             {
                 var comp = child.GetComponent<T>();
 
-                // For Unity components a missing GetComponent result compares equal to null, so
-                // this check drops children that lack one.
-                if(comp == null) 
+                // Compared as a Unity object, so the placeholder the editor returns for a missing
+                // component counts as null too, and children that lack one are dropped.
+                if((comp as Object) == null) 
                 {
                     continue;
                 }
