@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Mute state starts off and is not saved, so every Start shows sound on.
+/// Mute state is not saved; each Start reads it from the global listener volume.
 /// </summary>
 public class AudioSwitchBtn : MonoBehaviour {
     public Image soundWave;
@@ -12,6 +12,7 @@ public class AudioSwitchBtn : MonoBehaviour {
     void Start()
     {
         GetComponent<Button>().onClick.AddListener(OnClick);
+        mute = AudioListener.volume == 0f;
         SetImage(mute);
     }
 

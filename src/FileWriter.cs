@@ -9,7 +9,7 @@ using FullSerializer;
 /// </summary>
 public static class FileWriter {
     
-    private static string fileLoc  = "/Users/devuser/Clients/Studio/Project/log_unity.txt";
+    private static string fileLoc  = "log_unity.txt";
     private static List<string> lines = new List<string>();
     private static char separator = Path.DirectorySeparatorChar;
 
@@ -22,8 +22,8 @@ public static class FileWriter {
     }
 
     public static void WriteFile(string file = "") {
-    	// An empty or omitted path falls back to the fixed default location.
-    	file = file == string.Empty ? fileLoc : file;
+    	// An empty or omitted path falls back to log_unity.txt in the persistent data folder.
+    	file = file == string.Empty ? Application.persistentDataPath + separator + fileLoc : file;
    		File.WriteAllLines(file, lines.ToArray());
     }
 

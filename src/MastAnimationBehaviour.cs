@@ -37,6 +37,14 @@ public class MastAnimationBehaviour : MonoBehaviour {
 	    Messenger.AddListener<NRemovedEntity>(OnRemoved);
 	}
 
+	void OnDestroy () {
+		Messenger.RemoveListener<NOverloadedEntity>(OnOverloaded);
+	    Messenger.RemoveListener<NBreakDownEntity>(OnBreakdown);
+		Messenger.RemoveListener<NEntityConnected>(OnConnected);
+	    Messenger.RemoveListener<NLevelBeforeUnloading>(OnUnload);
+	    Messenger.RemoveListener<NRemovedEntity>(OnRemoved);
+	}
+
     /// <summary>
     /// Polls animator layer 0 once per frame; the completion message goes out only after a state
     /// tagged AnimationComplete is reached.
@@ -123,9 +131,13 @@ public class MastAnimationBehaviour : MonoBehaviour {
 	}
 	
 	IEnumerator autodestructParticle(float delay) {
+		ParticleSystem p = _localParticleSystem;
 		yield return new WaitForSeconds(delay);
         // Connect and remove can each start a timer, and unloading may already have destroyed the
-        // effect, so the later timer can find nothing left to destroy.
+        // effect, so the later timer can find nothing left to destroy. A timer leaves alone an
+        // effect that a newer breakdown made after it started.
+        if (_localParticleSystem != p)
+            yield break;
         if (_localParticleSystem != null)
 	    {
 	        Destroy(_localParticleSystem.gameObject);  

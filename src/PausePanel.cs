@@ -40,6 +40,11 @@ public class PausePanel : UIPanel
         menuButtons.Sound.gameObject.SetActive(true);
     }
 
+    private void OnDestroy()
+    {
+        Messenger.RemoveListener<NLevelLoaded>(OnLevelLoaded);
+    }
+
     private void OnLevelLoaded(NLevelLoaded msg)
     {
         levelManager = msg.levelManager;

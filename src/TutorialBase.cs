@@ -24,6 +24,7 @@ public abstract class TutorialBase : MonoBehaviour
     void OnDisable()
     {
         SollaVik.Messenger.RemoveListener<NLevelLoaded>(del);
+        SollaVik.Messenger.RemoveListener<NLevelBeforeUnloading>(OnUnloadLevel);
         End();
     }
 

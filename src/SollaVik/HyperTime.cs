@@ -145,6 +145,11 @@ namespace SollaVik
             t_paused = paused;
         }
 
+        private void OnDestroy()
+        {
+            HyperTime.OnPaused -= OnPaused;
+        }
+
         void OnPaused()
         {
             paused = HyperTime.paused;
