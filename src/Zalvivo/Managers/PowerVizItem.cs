@@ -1080,9 +1080,13 @@ namespace Zalvivo.Managers {
                 child.SetActive(false);
 
                 DestroyImmediate(child.GetComponent<MeshRenderer>());
-                DestroyImmediate(child.GetComponent<Mesh>());
+                DestroyImmediate(child.GetComponent<MeshFilter>());
             }
 
+            // Meshes built here are destroyed; the shared dotted outline asset is kept.
+            foreach (Mesh mesh in _meshes.Values)
+                if (mesh != ResourceManager.LoadMesh("DottedLine"))
+                    Destroy(mesh);
             _meshes.Clear();
 
             _colours.Clear();

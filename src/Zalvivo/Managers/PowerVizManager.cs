@@ -157,8 +157,7 @@ namespace Zalvivo.Managers
 				// Raised slightly so the tile does not flicker against the entity's surface.
 				pos.y += 0.0005f;
 				GOAssembler.Modify(go).SetPosition(pos, false);
-				// If the coordinate already has a tile, the spawned one stays active but is never
-				// set up or tracked.
+				// If the coordinate already has a tile, the spawned one goes back to the pool.
 				if (!vizItems.ContainsKey(msg.entity.Data.Coord.GetHashCode()))
 				{
 					viz.Initialise(modules.level.Grid, msg.entity);
@@ -166,6 +165,8 @@ namespace Zalvivo.Managers
 					viz.entity = (ICircuitEntityBehaviour)msg.entity;
 					viz.entity.vizItem = viz;
 				}
+				else
+					pool.Despawn(go);
 			}
 		}
 		

@@ -45,6 +45,9 @@ namespace UnityEngine
 
         public T GetComponent<T>()
         {
+            // As in Unity: only a component or an interface can be looked up.
+            if (!typeof(Component).IsAssignableFrom(typeof(T)) && !typeof(T).IsInterface)
+                throw new ArgumentException("GetComponent requires that the requested component '" + typeof(T).Name + "' derives from MonoBehaviour or Component or is an interface.");
             foreach (Component c in comps) if (c is T t) return t;
             return default(T);
         }
