@@ -118,7 +118,7 @@ namespace Zalvivo.Data
         }
         public bool Remove(T item)
         {
-            if (onRemove != null)
+            if (onRemove != null && _list.Contains(item))
                 onRemove(item);
             return _list.Remove(item);
         }
