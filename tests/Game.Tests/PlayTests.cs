@@ -164,6 +164,47 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void DeletedPiecesGoBackToTheirPoolsAndACellCanBeBuiltAgain()
+        {
+            Play("01_02_coast");
+            SwedenBehaviour sweden = At<SwedenBehaviour>(5, 0);
+            Messenger.Dispatch(new CDeleteEntity { entity = sweden });
+            Step(Frame);
+            Assert.False(sweden.gameObject.activeSelf);
+
+            ICircuitEntityBehaviour cable = Cable(GenericStatus.ADD, At<ICircuitEntityBehaviour>(0, 2), 1, 2);
+            PowerVizItem tile = cable.vizItem;
+            Messenger.Dispatch(new CDeleteEntity { entity = cable });
+            Step(Frame);
+            Assert.False(tile.gameObject.activeSelf);
+            Assert.NotNull(Cable(GenericStatus.ADD, At<ICircuitEntityBehaviour>(0, 2), 1, 2).vizItem);
+        }
+
+        [Fact]
+        public void NeighboursAndFilteredEntitiesOfOneKindSkipTheOtherPieces()
+        {
+            Play("01_01_village");
+            BuildVillage();
+            Assert.Equal(2, modules.entities.CountNeighbours<CableBehaviour>(new Point(2, 1)));
+            List<ProducerBehaviour> producers = new List<ProducerBehaviour>();
+            modules.entities.GetEntities<ProducerBehaviour>(p => p.Data.On, ref producers);
+            Assert.Single(producers);
+        }
+
+        [Fact]
+        public void DisposedEntityManagerNoLongerHandlesLevelsOrCommands()
+        {
+            Play("01_01_village");
+            ICircuitEntityBehaviour cable = Cable(GenericStatus.ADD, At<ICircuitEntityBehaviour>(0, 1), 1, 1);
+            modules.entities.Dispose();
+            Messenger.Dispatch(new CDeleteEntity { entity = cable });
+            Messenger.Dispatch(new CUnloadLevel());
+            Step(Frame);
+            Assert.Same(cable, At<CableBehaviour>(1, 1));
+            Assert.NotNull(At<ProducerBehaviour>(0, 1));
+        }
+
+        [Fact]
         public void ConnectedConsumerDrawsPowerAndHzFollowsProductionAgainstConsumption()
         {
             Play("01_01_village");

@@ -133,6 +133,17 @@ namespace Zalvivo.Managers
 
         public void Dispose()
         {
+			Messenger.RemoveListener<NSelectedEntity>(OnSelectedEntity);
+			Messenger.RemoveListener<NDeselectedEntity>(OnDeselectedEntity);
+			Messenger.RemoveListener<NLevelLoading>(OnLevelLoaded);
+            Messenger.RemoveListener<NLevelUnloading>(OnLevelUnloading);
+
+            Messenger.RemoveListener<CConnectCable>(OnConnectCable);
+			Messenger.RemoveListener<CSetEntityBuildSize>(OnSetEntitySize);
+
+
+			Messenger.RemoveListener<CDeleteEntity>(OnDeleteEntity);
+			Messenger.RemoveListener<CAddEntity>(OnAddEntity);
         }
 
         private void OnDeselectedEntity(NDeselectedEntity msg)
@@ -154,7 +165,9 @@ namespace Zalvivo.Managers
         }
 		private void OnSelectedEntity(NSelectedEntity msg)
         {
-			SelectEntity(msg.entity as ICircuitEntityBehaviour);
+			var sel = msg.entity as ICircuitEntityBehaviour;
+			if (sel != null)
+				SelectEntity(sel);
         }
 
         /// <summary>
@@ -205,6 +218,7 @@ namespace Zalvivo.Managers
             Messenger.Dispatch(new CSetNotificationIconAlpha() { updateAll = true, reset = true, alpha = 1f });
             FadeIconsAround(selected);
             editButtons.Reset();
+            hasConnectedIcon.Clear();
 
             var neighbours = new List<Point>(4) {
                 selected.Data.Coord + Point.up,

@@ -117,6 +117,11 @@ namespace Zalvivo.Managers
 		
 		public void Dispose ()
 		{
+			Messenger.RemoveListener<NDefaultDataLoaded>(OnDefaultsLoaded);
+			Messenger.RemoveListener<NLevelLoading>(OnLevelLoading);
+			Messenger.RemoveListener<NLevelLoaded>(OnLevelLoaded);
+			Messenger.RemoveListener<NLevelUnloading>(OnLevelUnloading);
+			modules.level.OnUpdate -= Update;
 			modules.repairer.Dispose();
 			modules.constructor.Dispose();
 			selector.Dispose();
@@ -339,9 +344,11 @@ namespace Zalvivo.Managers
 			removedEntity.entity = instance;
 			
 			ObjectPool<GameObject> pool;
-			// The pool is looked up by the instance's own type; a SWEDEN-tagged piece spawned from
-			// the SWEDEN pool is returned only if a pool exists under its own type.
-			if(poolBoy.Get( instance.Data.Type, out pool))
+			// As in Spawn, every type tagged SWEDEN goes back to the single SWEDEN pool.
+			EntityType type = instance.Data.Type;
+			if(type.HasTag(EntityType.SWEDEN))
+				type = EntityType.SWEDEN;
+			if(poolBoy.Get( type, out pool))
 				pool.Despawn(instance.GetGameObject());
 
 			if(spawnedEntities.Contains(instance))
@@ -424,9 +431,8 @@ namespace Zalvivo.Managers
 			T ent = default(T);
 			for (int i = 0, n = spawnedEntities.Count; i < n; i++)
 			{
-				// This is a direct cast, so it throws if T does not match every live piece; it is
-				// effectively used with IGameEntityBehaviour.
-				ent = (T)spawnedEntities[i];
+				// Pieces that are not a T are skipped.
+				ent = spawnedEntities[i] is T ? (T)spawnedEntities[i] : default(T);
 					
 				if(ent == null) 
 					continue;
@@ -499,7 +505,9 @@ namespace Zalvivo.Managers
 		{
 			for (int i = 0, n = spawnedEntities.Count; i < n; i++)
 			{
-				// Casts without a type check, so T must fit every live piece.
+				// Pieces that are not a T are skipped.
+				if(!(spawnedEntities[i] is T))
+					continue;
 				T ige = (T)spawnedEntities[i];
 
 				if(valid(ige))
@@ -562,10 +570,7 @@ namespace Zalvivo.Managers
 			for(int i = 0, n = spawned.Count; i < n; i++)
 			{
 				var entity = spawned[i];
-				// The removed message goes out here and again inside Despawn, so listeners receive
-				// it twice per piece.
-				removedEntity.entity = entity;
-				Messenger.Dispatch(removedEntity);
+				// Despawn sends the removed message, once per piece.
 				Despawn(entity);
 			}
 		}

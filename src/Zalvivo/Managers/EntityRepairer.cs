@@ -46,11 +46,12 @@ namespace Zalvivo.Managers
 		}
 		
 		/// <summary>
-		/// Empty, but here for future support
+		/// Stops listening for repair requests and level unloads
 		/// </summary>
 		public void Dispose ()
 		{
-			
+			Messenger.RemoveListener<QRepairRequest>(OnRepairRequest);
+			Messenger.RemoveListener<NLevelUnloading>(OnUnloadLevel);
 		}
 		
 		/// <summary>
