@@ -106,8 +106,6 @@ namespace Zalvivo {
 
 			// No ads the first two levels
 			if(counter < numAdFreeLevels) {
-				// The counter only advances when no ad plays, so after the free levels a playing
-				// ad leaves it unchanged.
 				counter++;
 				DispatchNextMsg();
 				return;
@@ -127,6 +125,7 @@ namespace Zalvivo {
 				// rather than here.
 				if(ads.Play(groupName)) {
 					playTime = Time.time;
+					counter++;
 					return;
 				}
 			}

@@ -68,6 +68,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheSecondAdGroupPlaysAnAdOnEverySecondRequestPastTheWait()
+        {
+            PlayerPrefs.SetString("SB_COUNTRY", "SE");
+            PlayerPrefs.SetInt("SB_AD_GROUP", 1);
+            Advertisement.SetReadyForTests("group2", ShowResult.Finished);
+            Boot();
+            CountAdMessages();
+
+            for (int i = 0; i < 3; i++) Messenger.Dispatch(showAd);
+            Assert.Equal(1, reloads); // two free requests, then an ad
+
+            Step(61);
+            Messenger.Dispatch(showAd);
+            Assert.Equal(1, reloads);
+            Messenger.Dispatch(showAd);
+            Assert.Equal(2, reloads);
+            Assert.Equal(5, panels);
+        }
+
+        [Fact]
         public void NoAdsWithoutACountryAndAFailedLookupStoresNorway()
         {
             foreach (string group in new[] { "group1", "group2", "group3" }) Advertisement.SetReadyForTests(group, ShowResult.Finished);
