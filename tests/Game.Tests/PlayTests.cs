@@ -323,6 +323,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ProgressHoldsWhileTheHzIsSlightlyOffAndFallsWhenItIsFarOff()
+        {
+            Play("01_01_village");
+            BuildVillage();
+            ProducerBehaviour producer = At<ProducerBehaviour>(0, 1);
+            Step(5);
+            float progress = modules.scoreManager.Progress;
+            Assert.True(progress > 0);
+
+            // 50.5 Hz: over production, but within the band that neither gains nor loses.
+            producer.Data.ProductionPercentage = 1f;
+            Step(2);
+            Assert.Equal(progress, modules.scoreManager.Progress);
+
+            producer.Data.ProductionPercentage = 0f;
+            Step(2);
+            Assert.True(modules.scoreManager.Progress < progress);
+        }
+
+        [Fact]
         public void AutoPlayerBuildsBothLinesRaisesProductionWinsAndStartsAgain()
         {
             Func<NGameOver> over = Last<NGameOver>();

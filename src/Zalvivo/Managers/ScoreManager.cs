@@ -202,7 +202,7 @@ namespace Zalvivo.Managers
 				
 					// Offset from the perfect frequency, clamped to the given bounds and halved;
 					// its absolute value is averaged over circuits below.
-					float hz = Mathf.Clamp(circ.Hz - HzMonitor.perfectHz, HzMonitor.perfectHz - HzMonitor.minHz, HzMonitor.perfectHz - HzMonitor.maxHz) / 2f;
+					float hz = Mathf.Clamp(circ.Hz - HzMonitor.perfectHz, HzMonitor.minHz - HzMonitor.perfectHz, HzMonitor.maxHz - HzMonitor.perfectHz) / 2f;
 					
 					if (circ.Hz < HzMonitor.underProduction)
 					{
