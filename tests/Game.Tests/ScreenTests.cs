@@ -197,6 +197,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MenuWithACapAboveTheLevelCountBuildsAButtonPerLevel()
+        {
+            Messenger.AddListener<NDefaultDataLoaded>(msg => msg.data.playableLevelsCap = 50);
+            MenuPanel menu = Panel<MenuPanel>(UIPanelType.MENU);
+            modules = Boot();
+
+            Assert.Equal(modules.saveData.LevelList.Count, menu.gridContainer.GetComponentsInChildren<LoadLevelButton>().Length);
+            Assert.DoesNotContain("Exception", Errors);
+        }
+
+        [Fact]
+        public void PanelsUnderEveryChildOfTheUiRootAreShownAndShowPanelReturnsTheOneShown()
+        {
+            UIPanel pause = Panel<UIPanel>(UIPanelType.MENU_PAUSE);
+            Panel<UIPanel>(UIPanelType.GAME_OVER);
+            Transform world = new GameObject("WorldSpace").transform;
+            world.SetParent(screen.parent, false);
+            UIPanel info = Make<UIPanel>(world, p => p.type = UIPanelType.INFO_HOUSE);
+            modules = Boot();
+
+            Assert.Same(pause, modules.ui.ShowPanel(UIPanelType.MENU_PAUSE));
+            Assert.True(pause.Visible);
+            Messenger.Dispatch(new CShowPanel(null, UIPanelType.INFO_HOUSE));
+            Assert.True(info.Visible);
+            Assert.False(pause.Visible);
+        }
+
+        [Fact]
         public void IdleOnTheMenuScrollsItBackToTheTop()
         {
             Func<NDefaultDataLoaded> defaults = Last<NDefaultDataLoaded>();

@@ -48,14 +48,16 @@ namespace Zalvivo.Managers
 
 			foreach (Transform sibling in uiRoot)
 			{
-				// The panels list is rebuilt for each child of the root, so only the last child's
-				// panels stay indexed.
-				IndexPanels(sibling, ref panels);
+				// Each child's panels are indexed, initialised and hidden, then added to the panels
+				// list.
+				List<UIPanel> siblingPanels = null;
+				IndexPanels(sibling, ref siblingPanels);
 
-				foreach (UIPanel panel in panels)
+				foreach (UIPanel panel in siblingPanels)
 					panel.Init();
 
-				HideAll(panels);
+				HideAll(siblingPanels);
+				panels.AddRange(siblingPanels);
 			}
 
 			SollaVik.Messenger.AddListener<CShowPanel>(OnShowPanel);
@@ -102,6 +104,7 @@ namespace Zalvivo.Managers
 		public UIPanel ShowPanel(UIPanelType type)
 		{
 			UIPanel panel = null;
+			UIPanel shown = null;
 
 			// Shows and focuses the matching panel and hides every other visible one, sending an
 			// exit message for each.
@@ -111,6 +114,7 @@ namespace Zalvivo.Managers
 
 				if (panel.type == type)
 				{
+					shown = panel;
 					curPanel = type; 
 					if (!panel.Visible)
 					{
@@ -129,9 +133,8 @@ namespace Zalvivo.Managers
             enterPanel.type = type;
             SollaVik.Messenger.Dispatch(enterPanel);
 
-            // Returns the last panel checked, which is the requested one only if it is last; with
-            // no match the enter message still goes out.
-            return panel;
+            // Returns the requested panel, or null with no match; the enter message still goes out.
+            return shown;
         }
 
 		private void HideAll<T>(List<T> list) where T : UIPanel

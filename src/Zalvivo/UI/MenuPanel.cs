@@ -230,8 +230,8 @@ namespace Zalvivo.UI
 			var levelList = modules.saveData.LevelList;
 
 			// A playableLevelsCap of zero or less means no cap, so every level in the list gets a
-			// button.
-			int totalLevels = defaults.playableLevelsCap <= 0 ? levelList.Count : defaults.playableLevelsCap;
+			// button; a cap above the level count also gives every level one.
+			int totalLevels = defaults.playableLevelsCap <= 0 ? levelList.Count : Mathf.Min(defaults.playableLevelsCap, levelList.Count);
 			levelButtons.Capacity = totalLevels;
 			
 			// Rounds up so a partial last grid still gets built, e.g. 10 levels with 4 per grid
