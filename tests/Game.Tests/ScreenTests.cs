@@ -493,6 +493,19 @@ namespace Game.Tests
             modal.btnCancel.onClick.Invoke();
             Assert.Equal(1, cancel);
             Assert.Equal(1, ok);
+
+            // A callback that opens another window leaves that window's buttons working.
+            COpenModalWindow sure = new COpenModalWindow { message = "Sure?", OnOK = () => ok++, OnCancel = () => Messenger.Dispatch(open) };
+            Messenger.Dispatch(new COpenModalWindow { message = "Really?", OnOK = () => Messenger.Dispatch(sure) });
+            modal.btnOK.onClick.Invoke();
+            Assert.Equal("Sure?", modal.message.text);
+            modal.btnOK.onClick.Invoke();
+            Assert.Equal(2, ok);
+            Messenger.Dispatch(sure);
+            modal.btnCancel.onClick.Invoke();
+            Assert.True(modal.Visible);
+            modal.btnCancel.onClick.Invoke();
+            Assert.Equal(2, cancel);
         }
     }
 }

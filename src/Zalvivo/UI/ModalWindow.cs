@@ -47,17 +47,20 @@ namespace Zalvivo.UI
             // Hiding comes before the callback, so a callback that opens another modal still shows
             // it.
             Hide();
-            if (onOKCallback != null) onOKCallback();
-            // Cleared after use so one callback cannot fire twice.
+            COpenModalWindow.OnClick callback = onOKCallback;
+            // Cleared before use so one callback cannot fire twice, and a modal the callback opens
+            // keeps its own.
             onOKCallback = null;
+            if (callback != null) callback();
         }
 
 
         void OnClickCancel()
         {
             Hide();
-            if (onCancelCallback != null) onCancelCallback();
+            COpenModalWindow.OnClick callback = onCancelCallback;
             onCancelCallback = null;
+            if (callback != null) callback();
         }
     }
 }
