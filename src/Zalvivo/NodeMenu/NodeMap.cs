@@ -52,7 +52,7 @@ namespace Zalvivo.NodeMenu
             // never both fire.
             raycaster.SetRaycastLimit(1);
             results = new RaycastResult[raycaster.raycastLimit];
-            // Screen centre is cached once here, so a later resolution change is not picked up.
+            // Update reads the centre again from the camera each frame.
             centerX = Screen.width * .5f;
             centerY = Screen.height * .5f;
         }
@@ -83,7 +83,10 @@ namespace Zalvivo.NodeMenu
                 dtScreen = Vector2.zero;
             }
             // Converts the screen-space x delta to world units by projecting an offset from the
-            // screen centre and subtracting the camera position.
+            // centre of the camera's view (a target texture, resolution or orientation change
+            // moves it) and subtracting the camera position.
+            centerX = cam.pixelWidth * .5f;
+            centerY = cam.pixelHeight * .5f;
             dtWorld = ToWorldPos(new Vector2(dtScreen.x + centerX, centerY)) - cam.transform.position;
             // Subtracting makes the map follow the finger: dragging right moves the camera left.
             cam.transform.localPosition -= dtWorld;
@@ -153,10 +156,9 @@ namespace Zalvivo.NodeMenu
 
         public NodeMap SetCameraAspectRatio(float aspectRatio)
         {
-            cam.aspect = aspectRatio;
-            // ResetAspect recomputes the aspect from the viewport or target texture, so it can
-            // replace the value set on the line above.
+            // ResetAspect drops any earlier custom aspect before the requested one is set.
             cam.ResetAspect();
+            cam.aspect = aspectRatio;
             return this;
         }
 
