@@ -204,6 +204,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MenuWithACapAboveTheLevelCountBuildsAButtonPerLevel()
+        {
+            Messenger.AddListener<NDefaultDataLoaded>(msg => msg.data.playableLevelsCap = 50);
+            MenuPanel menu = Panel<MenuPanel>(UIPanelType.MENU);
+            modules = Boot();
+
+            Assert.Equal(modules.saveData.LevelList.Count, menu.gridContainer.GetComponentsInChildren<LoadLevelButton>().Length);
+            Assert.DoesNotContain("Exception", Errors);
+        }
+
+        [Fact]
+        public void PanelsUnderEveryChildOfTheUiRootAreShownAndShowPanelReturnsTheOneShown()
+        {
+            UIPanel pause = Panel<UIPanel>(UIPanelType.MENU_PAUSE);
+            Panel<UIPanel>(UIPanelType.GAME_OVER);
+            Transform world = new GameObject("WorldSpace").transform;
+            world.SetParent(screen.parent, false);
+            UIPanel info = Make<UIPanel>(world, p => p.type = UIPanelType.INFO_HOUSE);
+            modules = Boot();
+
+            Assert.Same(pause, modules.ui.ShowPanel(UIPanelType.MENU_PAUSE));
+            Assert.True(pause.Visible);
+            Messenger.Dispatch(new CShowPanel(null, UIPanelType.INFO_HOUSE));
+            Assert.True(info.Visible);
+            Assert.False(pause.Visible);
+        }
+
+        [Fact]
         public void IdleOnTheMenuScrollsItBackToTheTop()
         {
             Func<NDefaultDataLoaded> defaults = Last<NDefaultDataLoaded>();
@@ -472,6 +500,19 @@ namespace Game.Tests
             modal.btnCancel.onClick.Invoke();
             Assert.Equal(1, cancel);
             Assert.Equal(1, ok);
+
+            // A callback that opens another window leaves that window's buttons working.
+            COpenModalWindow sure = new COpenModalWindow { message = "Sure?", OnOK = () => ok++, OnCancel = () => Messenger.Dispatch(open) };
+            Messenger.Dispatch(new COpenModalWindow { message = "Really?", OnOK = () => Messenger.Dispatch(sure) });
+            modal.btnOK.onClick.Invoke();
+            Assert.Equal("Sure?", modal.message.text);
+            modal.btnOK.onClick.Invoke();
+            Assert.Equal(2, ok);
+            Messenger.Dispatch(sure);
+            modal.btnCancel.onClick.Invoke();
+            Assert.True(modal.Visible);
+            modal.btnCancel.onClick.Invoke();
+            Assert.Equal(2, cancel);
         }
     }
 }
