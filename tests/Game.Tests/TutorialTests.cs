@@ -217,6 +217,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MarkersAndBoxesAtUIElementsTheSceneLacksAreSkipped()
+        {
+            // No UI element is made, as in the headless start: each tutorial goes on without them.
+            var swipes = All<CUpdateSwipeMarker>();
+            Play("03_01_tutorial01");
+            Select(At(20, 17));
+            Assert.False(Tap.show);
+            Assert.DoesNotContain(swipes, swipe => swipe.show);
+
+            // With no towers left, a selected line would point at the missing delete button.
+            Play("03_03_tutorial03");
+            ICircuitEntityBehaviour village = At(2, 1);
+            Select(village);
+            Build(GenericStatus.ADD, 2, 2, village);
+            Build(GenericStatus.ADD, 2, 3, At(2, 2));
+            Select(At(2, 2));
+            Assert.False(Tap.show);
+
+            Play("03_06_tutorial25");
+            ICircuitEntityBehaviour plant = At(1, 2);
+            Select(plant);
+            Build(GenericStatus.ADD, 2, 2, plant);
+            Build(GenericStatus.ADD, 3, 2, At(2, 2));
+            Assert.Empty(boxes);
+        }
+
+        [Fact]
         public void Tutorial36ShowsSwedenInThreeStepsAndTheLevelTurnsItsTrade()
         {
             Play("03_08_tutorial36");

@@ -45,12 +45,12 @@ namespace Assets.Scripts.EventSystem.Events
         public RectTransform TargetTransform
         {
             // Each read looks the path up again with GameObject.Find. If no object matches the
-            // path, GetComponent is called on null and throws.
+            // path, the target is null.
             get
             {
                 if (uiHierarchyPath != string.Empty)
                 {
-                    _target = GameObject.Find(uiHierarchyPath).GetComponent<RectTransform>();
+                    _target = GameObject.Find(uiHierarchyPath)?.GetComponent<RectTransform>();
                 }
 
                 return _target;

@@ -50,7 +50,7 @@ namespace Assets.Scripts.EventSystem.Events
                 // A stored path wins over the cached reference, and it is looked up by name on
                 // every read.
                 if (uiHierarchyPath != string.Empty)
-                    _target = GameObject.Find(uiHierarchyPath).GetComponent<RectTransform>();
+                    _target = GameObject.Find(uiHierarchyPath)?.GetComponent<RectTransform>();
                 return _target;
             }
             set

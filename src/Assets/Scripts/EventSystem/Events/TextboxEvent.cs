@@ -49,7 +49,7 @@ namespace Assets.Scripts.EventSystem.Events
                 // Once a path is stored, every read looks the element up again by path and
                 // overwrites the cached reference. GameObject.Find only finds active objects.
                 if (uiHierarchyPath != string.Empty)
-                    _target = GameObject.Find(uiHierarchyPath).GetComponent<RectTransform>();
+                    _target = GameObject.Find(uiHierarchyPath)?.GetComponent<RectTransform>();
                 return _target;
             }
             set
