@@ -19,14 +19,15 @@ namespace Zalvivo.Events {
 		public List<TimeLineEntry> TimeLineEntries { get { return _timeLine; } }
 
 		/// <summary>
-		/// Events are initialised with their owning entry; null events are skipped here and in
-		/// Update.
+		/// Events are initialised with their owning entry and each entry may fire again; null
+		/// events are skipped here and in Update.
 		/// </summary>
 		public void Init(EventManager eventManager, ModuleRefs refs) {
 			_scoreManager = refs.scoreManager;
 			_time = 0;
 
 			foreach (var entry in _timeLine) {
+				entry.done = false;
 				foreach (var ev in entry.Events) {
 					if (ev != null) {
 						ev.Init(refs, entry);

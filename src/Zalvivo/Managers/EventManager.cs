@@ -53,7 +53,8 @@ namespace Zalvivo.Managers {
             activeConditions = new List<string>();
             // Unsubscribing first keeps a repeated load from attaching Update twice to the same
             // level manager.
-            msg.levelManager.OnUpdate -= Update;
+            if (msg.levelManager != null)
+                msg.levelManager.OnUpdate -= Update;
             timeLine = msg.level.timeLine;
             eventList = msg.level.events;
 
