@@ -47,6 +47,7 @@ namespace Assets.Scripts.EventSystem.Events
 
                 // Removal from updates makes the wrapped event fire only once per activation.
                 this.modules.eventManager.RemoveFromUpdate(this);
+                time = 0f;
             }
         }
     }

@@ -8,8 +8,8 @@ using UnityEngine;
 namespace Assets.Scripts.EventSystem.Events
 {
     /// <summary>
-    /// Stores the message and activates evt once the Update time summed since Init reaches delay
-    /// seconds.
+    /// Stores the message and activates evt once the Update time summed since Init or the last
+    /// firing reaches delay seconds.
     /// </summary>
     [fsObject(MemberSerialization = fsMemberSerialization.OptIn)]
     public class DelayMessageEvent : MessageEventBase, IUpdateableEvent, IEventConnector
@@ -47,6 +47,7 @@ namespace Assets.Scripts.EventSystem.Events
                     evt.Activate(_msg);
                 // Unregisters after firing, so evt fires once per wait.
                 modules.eventManager.RemoveFromUpdate(this);
+                time = 0;
             }
         }
     }

@@ -91,8 +91,8 @@ namespace Assets.Scripts.EventSystem.Events
                 case SelectionMode.RANDOM:
                     if (stageEntities.Count > 0)
                     {
-                        // With 4 entities, value * 3 rounds to an index from 0 to 3.
-                        int idx = Mathf.RoundToInt(UnityEngine.Random.value * (stageEntities.Count - 1));
+                        // Each entity is equally likely: with 4 entities, an index from 0 to 3.
+                        int idx = UnityEngine.Random.Range(0, stageEntities.Count);
                         selection = stageEntities[idx];
                     }
                     break;

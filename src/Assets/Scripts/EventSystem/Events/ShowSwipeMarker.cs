@@ -56,10 +56,15 @@ namespace Assets.Scripts.EventSystem.Events
                 return _target;
             }
             // Stores the full path from the root, for example "Canvas/Panel/Button", so the target
-            // can be found again after loading. A null value throws.
+            // can be found again after loading. A null value clears the path.
             set
             {
                 _target = value;
+                if (value == null)
+                {
+                    uiHierarchyPath = string.Empty;
+                    return;
+                }
                 Transform t = value;
                 string path = t.gameObject.name;
                 while (t.parent != null)

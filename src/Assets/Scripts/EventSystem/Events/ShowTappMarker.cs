@@ -56,6 +56,11 @@ namespace Assets.Scripts.EventSystem.Events
             set
             {
                 _target = value;
+                if (value == null)
+                {
+                    uiHierarchyPath = string.Empty;
+                    return;
+                }
                 // Records the root-to-element path, such as "Canvas/Panel/Button", as the
                 // serialized way to find the element again.
                 Transform t = value;

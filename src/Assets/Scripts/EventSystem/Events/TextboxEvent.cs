@@ -55,6 +55,11 @@ namespace Assets.Scripts.EventSystem.Events
             set
             {
                 _target = value;
+                if (value == null)
+                {
+                    uiHierarchyPath = string.Empty;
+                    return;
+                }
                 // Builds the path from the root down, for example "Canvas/Panel/Button", so the
                 // getter can find the element again.
                 Transform t = value;

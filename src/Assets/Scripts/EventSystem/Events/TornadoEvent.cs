@@ -37,6 +37,7 @@ namespace Assets.Scripts.EventSystem.Events
         private float interval;
         private Vector3 deltaPosition;
         private bool tornadoDone;
+        private IEnumerator fade;
 
         public override void Init(ModuleRefs modules, TimeLineEntry entry = null)
         {
@@ -117,7 +118,8 @@ namespace Assets.Scripts.EventSystem.Events
                 // before the tornado stops.
                 if (this.currentTile == this.toTile)
                 {
-                    CoroutineHelper.instance.StartCoroutine(DestroyPrefab());
+                    fade = DestroyPrefab();
+                    CoroutineHelper.instance.StartCoroutine(fade);
                     foreach (var _ps in tornado.GetComponentsInChildren<ParticleSystem>())
                     {
                         _ps.Stop();
@@ -149,7 +151,8 @@ namespace Assets.Scripts.EventSystem.Events
         {
             modules.eventManager.RemoveFromUpdate(this);
             Object.Destroy(this.tornado);
-            CoroutineHelper.instance.StopCoroutine(DestroyPrefab());
+            if (fade != null)
+                CoroutineHelper.instance.StopCoroutine(fade);
             Messenger.RemoveListener<NLevelUnloading>(StopTornado);
         }
     }
