@@ -45,21 +45,26 @@ namespace Assets.Scripts.EventSystem.Events
         public RectTransform TargetTransform
         {
             // Each read looks the path up again with GameObject.Find. If no object matches the
-            // path, GetComponent is called on null and throws.
+            // path, the target is null.
             get
             {
                 if (uiHierarchyPath != string.Empty)
                 {
-                    _target = GameObject.Find(uiHierarchyPath).GetComponent<RectTransform>();
+                    _target = GameObject.Find(uiHierarchyPath)?.GetComponent<RectTransform>();
                 }
 
                 return _target;
             }
             // Stores the full path from the root, for example "Canvas/Panel/Button", so the target
-            // can be found again after loading. A null value throws.
+            // can be found again after loading. A null value clears the path.
             set
             {
                 _target = value;
+                if (value == null)
+                {
+                    uiHierarchyPath = string.Empty;
+                    return;
+                }
                 Transform t = value;
                 string path = t.gameObject.name;
                 while (t.parent != null)

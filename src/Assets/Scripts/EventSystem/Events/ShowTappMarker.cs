@@ -50,12 +50,17 @@ namespace Assets.Scripts.EventSystem.Events
                 // A stored path wins over the cached reference, and it is looked up by name on
                 // every read.
                 if (uiHierarchyPath != string.Empty)
-                    _target = GameObject.Find(uiHierarchyPath).GetComponent<RectTransform>();
+                    _target = GameObject.Find(uiHierarchyPath)?.GetComponent<RectTransform>();
                 return _target;
             }
             set
             {
                 _target = value;
+                if (value == null)
+                {
+                    uiHierarchyPath = string.Empty;
+                    return;
+                }
                 // Records the root-to-element path, such as "Canvas/Panel/Button", as the
                 // serialized way to find the element again.
                 Transform t = value;

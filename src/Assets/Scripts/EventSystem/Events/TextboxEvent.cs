@@ -49,12 +49,17 @@ namespace Assets.Scripts.EventSystem.Events
                 // Once a path is stored, every read looks the element up again by path and
                 // overwrites the cached reference. GameObject.Find only finds active objects.
                 if (uiHierarchyPath != string.Empty)
-                    _target = GameObject.Find(uiHierarchyPath).GetComponent<RectTransform>();
+                    _target = GameObject.Find(uiHierarchyPath)?.GetComponent<RectTransform>();
                 return _target;
             }
             set
             {
                 _target = value;
+                if (value == null)
+                {
+                    uiHierarchyPath = string.Empty;
+                    return;
+                }
                 // Builds the path from the root down, for example "Canvas/Panel/Button", so the
                 // getter can find the element again.
                 Transform t = value;
