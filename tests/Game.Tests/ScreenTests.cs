@@ -318,6 +318,40 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void PauseAndStartScreensMuteTheLevelAndGiveEachSoundBusBackItsOwnVolume()
+        {
+            Panel<DefaultPanel>(UIPanelType.DEFAULT);
+            PausePanel pause = Panel<PausePanel>(UIPanelType.MENU_PAUSE, p => p.smallPlayButton.gameObject.AddComponent<BtnDefaultPanel>());
+            Panel<MenuPanel>(UIPanelType.MENU);
+            modules = Boot();
+            AudioManager.VolumeController sfx = AudioManager.ObjectReferences.SFXController, amb = AudioManager.ObjectReferences.AmbController;
+
+            // The level fades in while its start screen waits; playing on gives full sound.
+            LoadLevel();
+            Step(4);
+            pause.smallPlayButton.onClick.Invoke();
+            Step(Frame);
+            Assert.Equal(1f, sfx.Volume);
+
+            // The player's ambience is at half: pausing mutes both, playing on gives each its own.
+            amb.SetVolume(0.5f);
+            PressEscape();
+            Assert.Equal(0f, amb.Volume);
+            pause.smallPlayButton.onClick.Invoke();
+            Step(Frame);
+            Assert.Equal(1f, sfx.Volume);
+            Assert.Equal(0.5f, amb.Volume);
+
+            // Leaving from the pause screen for the menu, then loading a level, brings both back.
+            PressEscape();
+            PressEscape();
+            LoadLevel(false);
+            Step(4);
+            Assert.Equal(1f, sfx.Volume);
+            Assert.Equal(0.5f, amb.Volume);
+        }
+
+        [Fact]
         public void PausingOrRefocusingTheApplicationInALevelAsksForThePauseScreen()
         {
             Panel<DefaultPanel>(UIPanelType.DEFAULT);

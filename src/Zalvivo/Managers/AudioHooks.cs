@@ -21,6 +21,10 @@ namespace Zalvivo.Managers {
 		public float AmbVolume = 1.0f;
 		public float LevelsVolume = 1.0f;
 		/// <summary>
+		/// Share of the saved SFX and ambience volumes the buses play at: 1 is full, 0 is muted.
+		/// </summary>
+		float fade = 1f;
+		/// <summary>
 		/// Tracks cables whose looping tension sound is playing, so each one starts at most once
 		/// and can be stopped.
 		/// </summary>
@@ -380,9 +384,8 @@ namespace Zalvivo.Managers {
 				AudioManager.PlaySound ("SFX/UI/Notification/Repair-In-Progress", go);
 				break;
 			case GenericStatus.END:
-				// Stopped without a target, which affects every repair sound and not only the one
-				// on this entity.
-				AudioManager.StopSound ("SFX/UI/Notification/Repair-In-Progress");
+				// Stopped on this entity only, so other repairs in progress keep their sound.
+				AudioManager.StopSound ("SFX/UI/Notification/Repair-In-Progress", go);
 				AudioManager.PlaySound ("SFX/UI/Notification/Repair-Click");
 				break;
 			}
@@ -489,11 +492,13 @@ namespace Zalvivo.Managers {
 		void OnEnterPanel(NEnterPanel msg) {
 			switch(msg.type) {
 			case UIPanelType.MENU_PAUSE:
-				SFXVolume = AudioManager.ObjectReferences.SFXController.Volume;
-				AmbVolume = AudioManager.ObjectReferences.AmbController.Volume;
-				// Fades from the saved SFX volume straight to 0 with zero duration; exiting the
-				// pause panel restores only the SFX level, and it is applied to both buses.
-				TransitionSound(SFXVolume, 0f, 0f);
+				// Volumes are saved only while at full level, not in a fade or mute; a zero
+				// duration mutes at once, and exiting the pause panel restores each bus.
+				if (fade >= 1f) {
+					SFXVolume = AudioManager.ObjectReferences.SFXController.Volume;
+					AmbVolume = AudioManager.ObjectReferences.AmbController.Volume;
+				}
+				TransitionSound(1f, 0f, 0f);
 				break;
 			}
 
@@ -502,7 +507,7 @@ namespace Zalvivo.Managers {
 		void OnExitPanel(NExitPanel msg) {
 			switch (msg.type) {
 			case UIPanelType.MENU_PAUSE:
-				TransitionSound (0f, SFXVolume, 0f);
+				TransitionSound (0f, 1f, 0f);
 				break;
 			}
 		}
@@ -516,16 +521,18 @@ namespace Zalvivo.Managers {
 
 
 		void MuteSounds() {
-			SFXVolume = AudioManager.ObjectReferences.SFXController.Volume;
-			AmbVolume = AudioManager.ObjectReferences.AmbController.Volume;
-			TransitionSound(SFXVolume, 0, 1.2f);
+			if (fade >= 1f) {
+				SFXVolume = AudioManager.ObjectReferences.SFXController.Volume;
+				AmbVolume = AudioManager.ObjectReferences.AmbController.Volume;
+			}
+			TransitionSound(fade, 0, 1.2f);
 		}
 
 		void UnMuteSounds() {
 			// Skips the fade-in if both saved volumes are about zero, so a muted player stays
 			// muted.
 			if(SFXVolume >= 0.01 || AmbVolume >= 0.01) {
-				TransitionSound(0, SFXVolume, 3f);
+				TransitionSound(0, 1f, 3f);
 			}
 		}
 
@@ -534,8 +541,9 @@ namespace Zalvivo.Managers {
 		}
 
 		/// <summary>
-		/// Sets the SFX and ambience buses to the same value on each frame. A duration of 0 makes t
-		/// infinite, so it jumps straight to the end value.
+		/// Moves the fade from start to end and sets the SFX and ambience buses to that share of
+		/// their saved volumes on each frame. A duration of 0 makes t infinite, so it jumps
+		/// straight to the end value.
 		/// </summary>
 		IEnumerator Transition(float start, float end, float duration) {
 			float t = 0f;
@@ -544,9 +552,9 @@ namespace Zalvivo.Managers {
 				if (t >= 1f) {
 					t = 1f;
 				}
-				float changeValue = Mathf.Lerp (start, end, t);
-				AudioManager.ObjectReferences.SFXController.SetVolume (changeValue);
-				AudioManager.ObjectReferences.AmbController.SetVolume (changeValue);
+				fade = Mathf.Lerp (start, end, t);
+				AudioManager.ObjectReferences.SFXController.SetVolume (fade * SFXVolume);
+				AudioManager.ObjectReferences.AmbController.SetVolume (fade * AmbVolume);
 				yield return null;
 			}
 		}
