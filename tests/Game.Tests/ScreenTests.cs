@@ -477,6 +477,13 @@ namespace Game.Tests
             Assert.True(box.gameObject.activeSelf);
             box.button.onClick.Invoke();
             Assert.False(box.gameObject.activeSelf);
+
+            // A target left of and just below the middle band is nearer to it vertically: the box
+            // goes above the target, with the arrow pointing straight down.
+            target.position = new Vector3(100, 300, 0);
+            Messenger.Dispatch(new CShowTextBox { uiElement = target, text = "corner" });
+            Step(Frame);
+            Assert.Equal(0f, box.arrow.eulerAngles.z, 3);
         }
 
         [Fact]

@@ -288,11 +288,11 @@ namespace Zalvivo.UI
       if (result.x != 0 && result.y != 0)
       {
         float topRightSqrdDist =
-          result.x > 0 ?
+          result.x < 0 ?
           (coord.x - (bounds.x + bounds.width)) / (Screen.width - (bounds.x + bounds.width)) :
           (bounds.x - coord.x) / (bounds.x);
         float bottomLeftSqrdDist =
-          result.y > 0 ?
+          result.y < 0 ?
           (coord.y - (bounds.y + bounds.height)) / (Screen.height - (bounds.y + bounds.height)) :
           (bounds.y - coord.y) / (bounds.y);
 
