@@ -24,5 +24,17 @@ namespace Game.Tests
             Assert.Equal(2, reloaded.GetTotalStars());
             Assert.True(reloaded.GetSettingBool("askedgamecenterpermissionfirsttime"));
         }
+
+        [Fact]
+        public void EachGroupCostReachedUnlocksOneMoreGroupUpToTheLast()
+        {
+            new SaveDataManager();
+            int[] costs = SaveDataManager.levelGroupCosts;
+            for (int i = 0; i < costs.Length; i++)
+            {
+                Assert.Equal(i, SaveDataManager.getUnlockedGroups(costs[i] - 1));
+                Assert.Equal(i + 1, SaveDataManager.getUnlockedGroups(costs[i]));
+            }
+        }
     }
 }

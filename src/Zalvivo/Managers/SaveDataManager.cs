@@ -224,7 +224,7 @@ namespace Zalvivo.Managers {
 				if (stars < levelGroupCosts [i])
 					return i; 
 			}			 
-			return levelGroupCosts.Length - 1;
+			return levelGroupCosts.Length;
 		}
 
 	}
