@@ -113,6 +113,11 @@ namespace Game.Tests
             Step(Frame);
             Assert.Null(modules.level.CurrentLevel);
             Assert.Null(At<ConsumerBehaviour>(5, 2));
+
+            // Quitting disposes the level manager, which then loads nothing more.
+            Application.Quit();
+            Messenger.Dispatch(new CLoadLevel("01_01_village"));
+            Assert.Null(modules.level.CurrentLevel);
         }
 
         [Fact]

@@ -208,6 +208,9 @@ namespace Zalvivo.Managers {
 		}
 
 		public void Dispose () {
+			Messenger.RemoveListener<CLoadLevel>(OnLoadLevel);
+			Messenger.RemoveListener<NLevelLoading>(OnLevelLoading);
+			Messenger.RemoveListener<CUnloadLevel> (OnUnloadLevel);
 			modules.simulator.Dispose ();
 			modules.entities.Dispose ();
 		}
