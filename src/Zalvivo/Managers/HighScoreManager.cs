@@ -20,6 +20,7 @@ namespace Zalvivo.Managers {
 		static HighScoreManager instance;
 
 		static Level currentLevel;
+		static Level reportedLevel;
 		SaveDataManager saveData;
 
 		bool didAskPermission;
@@ -182,8 +183,10 @@ namespace Zalvivo.Managers {
 		public static void ReportScore (long score) {
 			if (!Singleton<UM_GameServiceManager>.Instance.IsConnected) return;
 			D.Log ("Is reporting score " + score + " for level " + LeaderBoardName ());
-			// Subscribed once per report and removed in the callback, so each submission result is
-			// handled once.
+			// Subscribed at most once and removed in the callback, so each submission result is
+			// handled once even when a report submits nothing. The level is kept for the result.
+			reportedLevel = currentLevel;
+			UM_GameServiceManager.ActionScoreSubmitted -= instance.OnScoreSubmitted;
 			UM_GameServiceManager.ActionScoreSubmitted += instance.OnScoreSubmitted;
 			instance.SubmitScore (LeaderBoardName (), score);
 		}
@@ -191,11 +194,11 @@ namespace Zalvivo.Managers {
 		public void OnScoreSubmitted (UM_LeaderboardResult result) {
 			UM_GameServiceManager.ActionScoreSubmitted -= instance.OnScoreSubmitted;
 			if (result.IsSucceeded) {
-				// Assumes a level is still loaded when the result arrives, because currentLevel
-				// becomes null on unload.
-				LevelScoreData ls = saveData.GetLevelScore (currentLevel.levelName);
+				// Uses the level kept at report time, since the level may be unloaded by the time
+				// the result arrives.
+				LevelScoreData ls = saveData.GetLevelScore (reportedLevel.levelName);
 				ls.last.isSubmitted = true;
-				saveData.SetScoresToSubmitted (currentLevel.levelName);
+				saveData.SetScoresToSubmitted (reportedLevel.levelName);
 			}
 		}
 
