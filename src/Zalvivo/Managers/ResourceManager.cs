@@ -125,9 +125,13 @@ namespace Zalvivo.Managers
 		}
 		
 		///Prefabs
+		/// <summary>
+		/// The engine unloads no game object one by one, so the prefab goes with the other unused
+		/// assets once nothing references it.
+		/// </summary>
 		public static void UnloadPrefab(GameObject instance)
 		{			
-			Resources.UnloadAsset(instance);
+			Resources.UnloadUnusedAssets();
 		}
 		
 		public static GameObject LoadPrefab(string name)
