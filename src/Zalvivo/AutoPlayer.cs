@@ -28,6 +28,7 @@ namespace Zalvivo
         private int curCable;
         private ModuleRefs mods;
         private String levelName;
+        private IEnumerator building;
 
         public AutoPlayer()
         {
@@ -105,7 +106,9 @@ namespace Zalvivo
             mes.hide = false;
             Messenger.Dispatch(mes);
 
-            CoroutineHelper.instance.StartCoroutine(BuildLine());
+            // A chain still running from before the reload is stopped, so only one builds.
+            if (building != null) CoroutineHelper.instance.StopCoroutine(building);
+            CoroutineHelper.instance.StartCoroutine(building = BuildLine());
         }
 
         IEnumerator BuildLine()
@@ -159,11 +162,11 @@ namespace Zalvivo
             // line, production is raised instead.
             if (curLine < lines.Length)
             {
-                CoroutineHelper.instance.StartCoroutine(BuildLine());
+                CoroutineHelper.instance.StartCoroutine(building = BuildLine());
             }
             else
             {
-                CoroutineHelper.instance.StartCoroutine(IncreaseProduction());
+                CoroutineHelper.instance.StartCoroutine(building = IncreaseProduction());
             }
 
         }
