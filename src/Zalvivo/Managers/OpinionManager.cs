@@ -157,8 +157,8 @@ namespace Zalvivo.Managers
 			{
 				return;
 			}
-			// A close for the same type as the current opinion leaves the tracked entity in place.
-			if (currentType == msg.type)
+			// A close for another type than the current opinion leaves the tracked entity in place.
+			if (currentType != msg.type)
 			{
 				return;
 			}			
