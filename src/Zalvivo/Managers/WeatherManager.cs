@@ -75,6 +75,7 @@ namespace Zalvivo.Managers{
         /// </summary>
         private void OnLevelLoaded(NLevelLoaded msg){
             currentData = msg.level.startWeather;
+            startTime = 0;
 
             msg.levelManager.OnUpdate += Update;
             UpdateWeather();
