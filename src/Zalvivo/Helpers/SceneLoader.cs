@@ -86,8 +86,8 @@ namespace Zalvivo.Helpers
                     loaders.RemoveAt(i);
 
                     Scene scene = SceneManager.GetSceneByName(sceneNames[sName]);
-                    // The all-scenes message reuses one list that is never cleared, so it gathers
-                    // every scene loaded over the life of this loader.
+                    // The all-scenes message gathers the scenes of the current batch; a new list
+                    // starts after each batch is sent.
                     mAllScenesLoaded.scenes.Add(scene);
 
                     mSceneLoaded.sceneName = sName;
@@ -102,6 +102,7 @@ namespace Zalvivo.Helpers
                     if(numLoaders == 0) 
                     {
                         Messenger.Dispatch(mAllScenesLoaded);
+                        mAllScenesLoaded.scenes = new List<Scene>();
                     }
                 }
             }
