@@ -93,16 +93,14 @@ namespace Zalvivo.NodeMenu
             int numSinceLastOpen = 0;
             for (int i = 0; i < num; i++)
             {
-                numSinceLastOpen++;
                 target = targets[i];
+                numSinceLastOpen = i > 0 && targets[i - 1] == target ? numSinceLastOpen + 1 : 1;
                 animation = AnimateStar(fromPos, target);
 
                 // Counts the stars already sent to this gate in this batch, so the opening fires
-                // on the star that fills it. numSinceLastOpen resets even when the next target is
-                // the same gate.
-                if (target.GetNumStars() + numSinceLastOpen >= target.GetRequiredStars())
+                // once, on the star that fills it; the count starts again when the gate changes.
+                if (target.GetNumStars() + numSinceLastOpen == target.GetRequiredStars())
                 {
-                    numSinceLastOpen = 0;
                     onGateOpen.Invoke(animation);
                 }
             }
