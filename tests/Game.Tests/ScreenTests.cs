@@ -353,6 +353,40 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void PauseAndStartScreensMuteTheLevelAndGiveEachSoundBusBackItsOwnVolume()
+        {
+            Panel<DefaultPanel>(UIPanelType.DEFAULT);
+            PausePanel pause = Panel<PausePanel>(UIPanelType.MENU_PAUSE, p => p.smallPlayButton.gameObject.AddComponent<BtnDefaultPanel>());
+            Panel<MenuPanel>(UIPanelType.MENU);
+            modules = Boot();
+            AudioManager.VolumeController sfx = AudioManager.ObjectReferences.SFXController, amb = AudioManager.ObjectReferences.AmbController;
+
+            // The level fades in while its start screen waits; playing on gives full sound.
+            LoadLevel();
+            Step(4);
+            pause.smallPlayButton.onClick.Invoke();
+            Step(Frame);
+            Assert.Equal(1f, sfx.Volume);
+
+            // The player's ambience is at half: pausing mutes both, playing on gives each its own.
+            amb.SetVolume(0.5f);
+            PressEscape();
+            Assert.Equal(0f, amb.Volume);
+            pause.smallPlayButton.onClick.Invoke();
+            Step(Frame);
+            Assert.Equal(1f, sfx.Volume);
+            Assert.Equal(0.5f, amb.Volume);
+
+            // Leaving from the pause screen for the menu, then loading a level, brings both back.
+            PressEscape();
+            PressEscape();
+            LoadLevel(false);
+            Step(4);
+            Assert.Equal(1f, sfx.Volume);
+            Assert.Equal(0.5f, amb.Volume);
+        }
+
+        [Fact]
         public void PausingOrRefocusingTheApplicationInALevelAsksForThePauseScreen()
         {
             Panel<DefaultPanel>(UIPanelType.DEFAULT);
@@ -478,6 +512,13 @@ namespace Game.Tests
             Assert.True(box.gameObject.activeSelf);
             box.button.onClick.Invoke();
             Assert.False(box.gameObject.activeSelf);
+
+            // A target left of and just below the middle band is nearer to it vertically: the box
+            // goes above the target, with the arrow pointing straight down.
+            target.position = new Vector3(100, 300, 0);
+            Messenger.Dispatch(new CShowTextBox { uiElement = target, text = "corner" });
+            Step(Frame);
+            Assert.Equal(0f, box.arrow.eulerAngles.z, 3);
         }
 
         [Fact]
