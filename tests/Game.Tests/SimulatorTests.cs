@@ -1,6 +1,7 @@
 using Xunit;
 using Zalvivo.Sim;
 using Zalvivo.Sim.Elements;
+using Zalvivo.Sim.Utils;
 
 namespace Game.Tests
 {
@@ -88,6 +89,28 @@ namespace Game.Tests
             Assert.Equal(0f, dead.CurrentAbs);
             Assert.Equal(0f, zero.CurrentAbs);
             Assert.False(float.IsNaN(lonely.Current));
+        }
+
+        [Fact]
+        public void PathSearchFindsOnlyRealPathsWithinItsDepth()
+        {
+            Current source = Producer(0, 0, 10);
+            Resistor first = Wire(0, 0, 1, 0);
+            Wire(1, 0, 2, 0);
+            Consumer(2, 0, 10);
+            Resistor dangling = Wire(5, 5, 6, 5);
+            sim.Update();
+            FindPathInfo path = new FindPathInfo();
+
+            // Around the source: ground, the load and both wires back to its first post.
+            path.Reset(FindPathType.INDUCT, source, source.GetNode(0));
+            Assert.True(path.FindPath(source.GetNode(1)));
+            Assert.True(path.FindPath(0, 3));
+            Assert.False(path.FindPath(0, 2));
+            Assert.True(path.FindPath(first.GetNode(1), 1));
+
+            path.Reset(FindPathType.INDUCT, null, 0);
+            Assert.False(path.FindPath(dangling.GetNode(0)));
         }
 
         [Fact]

@@ -18,18 +18,17 @@ namespace Zalvivo.Sim.Utils
 
       checkUsed = Branch<int, int>.
         Create((n1, depth) => Convert.ToInt32(used[n1])).
-        Left((n1, depth) => true).
-        Right((n1, depth) => OtherCalc(n1, depth));
+        Left((n1, depth) => OtherCalc(n1, depth)).
+        Right((n1, depth) => false);
 
       checkDepth = Branch<int, int>.
         Create((n1, depth) => {
-          --depth;
-          // For an integer, Clamp01(Abs(x)) is 0 when x is 0 and 1 otherwise. So depth 1 gives 0,
-          // and the default -1 gives 1.
+          // For an integer, Clamp01(Abs(x)) is 0 when x is 0 and 1 otherwise. So depth 0 gives 0,
+          // and the default -1 gives 1. The search goes on with one less.
           return (int) Mathf.Clamp01(Mathf.Abs(depth));
         }).
         Left((n1, depth) => false).
-        Right(checkUsed.Validate);
+        Right((n1, depth) => checkUsed.Validate(n1, depth - 1));
 
       // The checks are chained: destination is tested first, then depth, then the used flag, and
       // only then OtherCalc expands the node.
@@ -87,9 +86,8 @@ namespace Zalvivo.Sim.Utils
         for (j = 0; j != pc; j++)
         {
           int next = ce.GetNode(j);
-          // Clamp01(n1) is nonzero only for n1 above 0, so node 0 and negative nodes skip this
-          // test.
-          if (Convert.ToBoolean(Mathf.Clamp01(n1)) && ce.HasGroundConnection(j) && FindPath(next, depth))
+          // From ground, the path may go on at any post with a ground connection.
+          if (n1 == 0 && ce.HasGroundConnection(j) && FindPath(next, depth))
           {
             used[n1] = false;
             return true;
@@ -97,18 +95,18 @@ namespace Zalvivo.Sim.Utils
           if (next == n1)
             gotoPost = j;
         }
-        if (gotoPost == pc)
+        if (gotoPost == -1)
           continue; // goes to node not in path
-        if (ce.HasGroundConnection(j) && FindPath(0, depth))
+        if (ce.HasGroundConnection(gotoPost) && FindPath(0, depth))
         {
           used[n1] = false;
           return true;
         }
         for (int k = 0; k != pc; k++)
         {
-          if (j == k)
+          if (gotoPost == k)
             continue;
-          if (ce.GetConnection(j, k) && FindPath(ce.GetNode(k), depth))
+          if (ce.GetConnection(gotoPost, k) && FindPath(ce.GetNode(k), depth))
           {
             used[n1] = false;
             return true;
