@@ -4,6 +4,8 @@ using System.Reflection;
 using Assets.Scripts.EventSystem.Events;
 using Xunit;
 using Zalvivo.Data;
+using Zalvivo.Grids;
+using Zalvivo.Sim;
 using Zalvivo.EventTriggers;
 using Zalvivo.Managers;
 using Zalvivo.Utils;
@@ -36,6 +38,17 @@ namespace Game.Tests
             Assert.Contains(Events(level.events[0]), e => e is ZoomToCoordEvent);
             Assert.Contains(level.timeLine.TimeLineEntries.SelectMany(Events), e => e is BreakDownEvent);
             Assert.Equal(10, level.timeLine.TimeLineEntries[0].time);
+        }
+
+        [Fact]
+        public void AGridConvertsAWorldPointToTheSameCellAsItsTransposedGrid()
+        {
+            // The 8 by 5 grid of the 02 levels, and the same turned on its side.
+            Grid wide = new Grid(8, 5, 1, 1, 2, 2), tall = new Grid(5, 8, 1, 1, 2, 2);
+            Point cell = Point.zero, turned = Point.zero;
+            wide.ConvertWorldSpaceToReal(0.3f, 0.2f, ref cell);
+            tall.ConvertWorldSpaceToReal(0.2f, 0.3f, ref turned);
+            Assert.Equal(new Point(turned.y, turned.x), cell);
         }
     }
 }

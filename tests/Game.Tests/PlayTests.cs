@@ -103,6 +103,8 @@ namespace Game.Tests
             Assert.Equal("01_02_coast", modules.level.CurrentLevel.levelName);
             Assert.NotNull(At<SwedenBehaviour>(5, 0));
             Assert.Null(At<ProducerBehaviour>(0, 1));
+            Messenger.Dispatch(new CRebuildGrid(6, 4, 1, 1, 2, 2));
+            Assert.NotNull(GameObject.Find("Grid"));
 
             Messenger.Dispatch(new CLoadLevel("01_99_nowhere"));
             Step(1);
@@ -113,6 +115,10 @@ namespace Game.Tests
             Step(Frame);
             Assert.Null(modules.level.CurrentLevel);
             Assert.Null(At<ConsumerBehaviour>(5, 2));
+            // The grid went with the level, and a rebuild with no level loaded builds none.
+            Messenger.Dispatch(new CRebuildGrid(6, 4, 1, 1, 2, 2));
+            Step(Frame);
+            Assert.Null(GameObject.Find("Grid"));
         }
 
         [Fact]

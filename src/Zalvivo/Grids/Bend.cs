@@ -121,7 +121,7 @@ namespace Zalvivo.Grids {
         }
 
 		private int GetCol(float x) {
-			// Both axes test whether columns is odd. With an odd count, cells are centred, so
+			// Each axis tests whether its own count is odd. With an odd count, cells are centred, so
 			// floor is used; with an even count they are not, so round is used.
 			if(MathUtils.IsOdd(columns)) {
 				return (int)System.Math.Floor (OffsetLocalX(x));
@@ -132,7 +132,7 @@ namespace Zalvivo.Grids {
 		}
 
 		private int GetRow(float y) {
-			if(MathUtils.IsOdd(columns)) {
+			if(MathUtils.IsOdd(rows)) {
 				return (int)System.Math.Floor ( OffsetLocalY(y) );
 			} 
 			else {
@@ -279,7 +279,7 @@ namespace Zalvivo.Grids {
 
 	/// <summary>
 	/// Builds the ground mesh and collider from a Grid, and rebuilds it when CRebuildGrid is
-	/// received.
+	/// received, except between Dispose and the next CloneDefinition.
 	/// </summary>
 	public class GridBuilder {
 		
@@ -301,6 +301,7 @@ namespace Zalvivo.Grids {
 		}
 
 		public void CloneDefinition(Grid other) {
+			Messenger.AddListener<CRebuildGrid>(OnRebuildGrid);
 			// Subdivision is always forced to 2 by every definition method, whatever arguments are
 			// passed.
 			definition = new Grid(other.Columns, other.Rows, other.CellWidth, other.CellHeight, 2, 2);
@@ -339,6 +340,7 @@ namespace Zalvivo.Grids {
 		}
 
 		public void Dispose() {
+			Messenger.RemoveListener<CRebuildGrid>(OnRebuildGrid);
 			if(assembler == null) return;
 			assembler.Dispose();
 			assembler = null;
