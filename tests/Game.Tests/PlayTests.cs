@@ -186,6 +186,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARingOfCablesJoinsItsProducersLineAndStandsAloneOnceCutOff()
+        {
+            Play("01_02_coast");
+            ProducerBehaviour water = At<ProducerBehaviour>(0, 2);
+            ICircuitEntityBehaviour tail = Cable(GenericStatus.ADD, water, 1, 2);
+            ICircuitEntityBehaviour corner = Cable(GenericStatus.ADD, tail, 2, 2);
+            // From the corner through (3,2), (3,3), (2,3) and back: a ring with no node in it.
+            Line(corner, 2, 2, 3, 2, 3, 3, 2, 3);
+            ICircuitEntityBehaviour last = At<ICircuitEntityBehaviour>(2, 3);
+            Assert.Equal(3, ((CableBehaviour)corner).Data.ConnectionCount);
+            Assert.Same(tail.Line, last.Line);
+            Assert.Contains(water, last.Line.producers);
+
+            Messenger.Dispatch(new CDeleteEntity { entity = tail });
+            Step(Frame);
+            Assert.Same(corner.Line, last.Line);
+            Assert.Empty(last.Line.producers);
+        }
+
+        [Fact]
         public void OverloadedCableIsCutAndReconnectingSwitchesItBackOn()
         {
             Play("01_02_coast");

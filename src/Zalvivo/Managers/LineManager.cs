@@ -37,6 +37,10 @@ namespace Zalvivo.Managers
         /// </summary>
         private List<ICircuitEntityBehaviour> _tempOldNeighbours = new List<ICircuitEntityBehaviour>();
         /// <summary>
+        /// Cables FindLineSource has walked since its first call, so a ring of cables is walked once.
+        /// </summary>
+        private HashSet<ICircuitEntityBehaviour> _foundCables = new HashSet<ICircuitEntityBehaviour>();
+        /// <summary>
         /// Per-entity scratch state for CheckConnections. Entries are reset, not removed, on each
         /// pass, so entities that no longer exist keep stale entries.
         /// </summary>
@@ -527,8 +531,8 @@ namespace Zalvivo.Managers
                     Transform wire = cable.WireHolder.GetChild(i);
                     if (wire.name.Contains(WIRE_PREFIX))
                     {
-                        // Kills tweens on the cable component, not on the wire being destroyed.
-                        cable.DOKill();
+                        // Kills the drop tween of the wire being destroyed.
+                        wire.DOKill();
                         cable.Wires.Remove(wire.gameObject);
                         UnityEngine.Object.DestroyImmediate(wire.gameObject);
                     }
@@ -870,11 +874,9 @@ namespace Zalvivo.Managers
                     {
                         if (EntityTypeHelper.HasTag(neighbour_1.Data.Type, EntityType.CABLE) && !lineNode.Value.Data.On)
                         {
-                            // Breaking here leaves cables after the switched-off one with their
-                            // old isConnected value; the next loop still sets isDisrupted on every
-                            // cable.
+                            // The walk goes on past the switched-off cable, so the cables after it
+                            // get this pass's isConnected value too.
                             isDisrupted = true;
-                            break;
                         }
                         else if (EntityTypeHelper.HasTag(neighbour_1.Data.Type, EntityType.CABLE))
                         {
@@ -1537,7 +1539,7 @@ namespace Zalvivo.Managers
                     Transform wire = cable.WireHolder.GetChild(i);
                     if (wire.name.Contains(WIRE_PREFIX))
                     {
-                        cable.DOKill();
+                        wire.DOKill();
                         cable.Wires.Remove(wire.gameObject);
                         UnityEngine.Object.DestroyImmediate(wire.gameObject);
                     }
@@ -1681,8 +1683,8 @@ namespace Zalvivo.Managers
             for (int i = 0; i < neighbourCount; i++)
             {
                 ICircuitEntityBehaviour neighbour = neighbours[i];
-                // Only the immediate previous entity is skipped; a loop of cables with no node in
-                // it would recurse without end.
+                // The previous entity is skipped here, and a cable already on this line below, so a
+                // ring of cables is walked once.
                 if (neighbour == prevEntity)
                 {
                     continue;
@@ -1720,6 +1722,11 @@ namespace Zalvivo.Managers
                         neighbour.Lines[neighbourLineIndex] = lineData;
                     }
 
+                    continue;
+                }
+
+                if (neighbour.Line == lineData)
+                {
                     continue;
                 }
 
@@ -1806,6 +1813,16 @@ namespace Zalvivo.Managers
         /// <param name="source">Found source entity.</param>
         private void FindLineSource(ICircuitEntityBehaviour entity, ICircuitEntityBehaviour prevEntity, ref ICircuitEntityBehaviour source, ref ICircuitEntityBehaviour sourceNeighbour, ref int lineIndex)
         {
+            if (prevEntity == null)
+            {
+                this._foundCables.Clear();
+            }
+
+            if (!this._foundCables.Add(entity))
+            {
+                return;
+            }
+
             List<ICircuitEntityBehaviour> neighbours = this.GetNeighbours(entity);
 
             int neighbourCount = neighbours.Count;
