@@ -107,6 +107,8 @@ namespace Game.Tests
             Assert.Equal(0.2f, zoomed().cameraZoom, 3);
             Assert.NotNull(At<SwedenBehaviour>(5, 0));
             Assert.Null(At<ProducerBehaviour>(0, 1));
+            Messenger.Dispatch(new CRebuildGrid(6, 4, 1, 1, 2, 2));
+            Assert.NotNull(GameObject.Find("Grid"));
 
             Messenger.Dispatch(new CLoadLevel("01_99_nowhere"));
             Step(1);
@@ -117,6 +119,10 @@ namespace Game.Tests
             Step(Frame);
             Assert.Null(modules.level.CurrentLevel);
             Assert.Null(At<ConsumerBehaviour>(5, 2));
+            // The grid went with the level, and a rebuild with no level loaded builds none.
+            Messenger.Dispatch(new CRebuildGrid(6, 4, 1, 1, 2, 2));
+            Step(Frame);
+            Assert.Null(GameObject.Find("Grid"));
 
             // Quitting disposes the level manager, which then loads nothing more.
             Application.Quit();
@@ -227,6 +233,26 @@ namespace Game.Tests
             // Production 9 (20 x 0.45) against consumption 10 (5..15 at 0.5).
             Assert.Equal(9f, consumer.ActualConsumption, 1);
             Assert.Equal(49.95f, modules.hzMonitor.Hz, 2);
+        }
+
+        [Fact]
+        public void ARingOfCablesJoinsItsProducersLineAndStandsAloneOnceCutOff()
+        {
+            Play("01_02_coast");
+            ProducerBehaviour water = At<ProducerBehaviour>(0, 2);
+            ICircuitEntityBehaviour tail = Cable(GenericStatus.ADD, water, 1, 2);
+            ICircuitEntityBehaviour corner = Cable(GenericStatus.ADD, tail, 2, 2);
+            // From the corner through (3,2), (3,3), (2,3) and back: a ring with no node in it.
+            Line(corner, 2, 2, 3, 2, 3, 3, 2, 3);
+            ICircuitEntityBehaviour last = At<ICircuitEntityBehaviour>(2, 3);
+            Assert.Equal(3, ((CableBehaviour)corner).Data.ConnectionCount);
+            Assert.Same(tail.Line, last.Line);
+            Assert.Contains(water, last.Line.producers);
+
+            Messenger.Dispatch(new CDeleteEntity { entity = tail });
+            Step(Frame);
+            Assert.Same(corner.Line, last.Line);
+            Assert.Empty(last.Line.producers);
         }
 
         [Fact]
