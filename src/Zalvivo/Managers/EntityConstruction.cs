@@ -133,17 +133,14 @@ namespace Zalvivo.Managers
 
         public void Dispose()
         {
-			Messenger.RemoveListener<NSelectedEntity>(OnSelectedEntity);
-			Messenger.RemoveListener<NDeselectedEntity>(OnDeselectedEntity);
-			Messenger.RemoveListener<NLevelLoading>(OnLevelLoaded);
+            Messenger.RemoveListener<NSelectedEntity>(OnSelectedEntity);
+            Messenger.RemoveListener<NDeselectedEntity>(OnDeselectedEntity);
+            Messenger.RemoveListener<NLevelLoading>(OnLevelLoaded);
             Messenger.RemoveListener<NLevelUnloading>(OnLevelUnloading);
-
             Messenger.RemoveListener<CConnectCable>(OnConnectCable);
-			Messenger.RemoveListener<CSetEntityBuildSize>(OnSetEntitySize);
-
-
-			Messenger.RemoveListener<CDeleteEntity>(OnDeleteEntity);
-			Messenger.RemoveListener<CAddEntity>(OnAddEntity);
+            Messenger.RemoveListener<CSetEntityBuildSize>(OnSetEntitySize);
+            Messenger.RemoveListener<CDeleteEntity>(OnDeleteEntity);
+            Messenger.RemoveListener<CAddEntity>(OnAddEntity);
         }
 
         private void OnDeselectedEntity(NDeselectedEntity msg)
