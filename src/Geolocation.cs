@@ -77,6 +77,7 @@ public class Geolocation : MonoBehaviour {
         if (www.isError)
         {
             isRequesting = false;
+            www.Dispose();
             onError();
             yield break;
         }
@@ -91,6 +92,7 @@ public class Geolocation : MonoBehaviour {
             onError();
         }
 
+        www.Dispose();
         isRequesting = false;
     }
 }

@@ -45,8 +45,8 @@ namespace DG.Tweening
     {
         public float timeScale = 1f;
 
-        internal readonly UnityEngine.Object target;
-        private readonly bool hasTarget;
+        internal UnityEngine.Object target;
+        private bool hasTarget;
         private readonly float duration;
         private readonly Action apply;
         private float delay;
@@ -68,6 +68,13 @@ namespace DG.Tweening
 
         public Tweener SetEase(Ease ease)
         {
+            return this;
+        }
+
+        public Tweener SetTarget(UnityEngine.Object target)
+        {
+            this.target = target;
+            hasTarget = !ReferenceEquals(target, null);
             return this;
         }
 

@@ -151,6 +151,8 @@ namespace Zalvivo.UI {
 				}
 
 				RectTransform rt = marker.transform as RectTransform;
+				// Stops the arrow's earlier tween, including one left from before the pool recycled it.
+				rt.DOKill();
 				// Entities with no circuit sit at the middle, 0.5.
 				float pos = circuit != null ? Mathf.Clamp01((circuit.Hz - (normalValue - maxDeviation)) / (2*maxDeviation)) : .5f;
 				if (behaviour is IProducer) {
@@ -178,7 +180,7 @@ namespace Zalvivo.UI {
 										_hzUpdated = true;
 										},
 								new Vector2(pos, 0f),
-								animationSpeed);
+								animationSpeed).SetTarget(rt);
 				}
 			}
 		}

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(5) };
         private readonly string url;
@@ -39,6 +39,8 @@ namespace UnityEngine.Networking
             });
             return op;
         }
+
+        public void Dispose() { }
     }
 
     public class DownloadHandler
