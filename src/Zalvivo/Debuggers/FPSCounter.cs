@@ -9,8 +9,8 @@ namespace Zalvivo.Debuggers
 		/// absent, and Instantiate then fails.
 		/// </summary>
 		public static void Add () {
-            GameObject Traveling = Resources.Load("DEV/FPSCounter") as GameObject;
-            Object.Instantiate(Traveling);
+            GameObject prefab = Resources.Load("DEV/FPSCounter") as GameObject;
+            Object.Instantiate(prefab);
 
             if (Camera.main == null)
 				return;
