@@ -98,19 +98,19 @@ namespace Zalvivo.Behaviours.Entities
             {
                 // Null entries are skipped and an empty list gives 0. For example, currents 2 and
                 // 4 plus one null give 3.
-                float v = 0;
-                float c = 0;
+                float sum = 0;
+                float count = 0;
                 for (int i = 0, l = resistors.Count; i < l; i++)
                 {
                     Resistor r = resistors[i];
                     if (r != null)
                     {
-                        v += r.CurrentAbs;
-                        c++;
+                        sum += r.CurrentAbs;
+                        count++;
                     }
                 }
 
-                return (c == 0) ? 0 : (v / c);
+                return (count == 0) ? 0 : (sum / count);
             }
         }
 
@@ -118,20 +118,20 @@ namespace Zalvivo.Behaviours.Entities
         {
             get
             {
-                float v = 0;
-                float c = 0;
+                float sum = 0;
+                float count = 0;
                 for (int i = 0, l = resistors.Count; i < l; i++)
                 {
                     Resistor r = resistors[i];
                     if (r != null)
                     {
                         // Same averaging rule as Current, applied to absolute voltage differences.
-                        v += r.VoltageDiffAbs;
-                        c++;
+                        sum += r.VoltageDiffAbs;
+                        count++;
                     }
                 }
 
-                return (c == 0) ? 0 : (v / c);
+                return (count == 0) ? 0 : (sum / count);
             }
         }
 
@@ -140,8 +140,8 @@ namespace Zalvivo.Behaviours.Entities
         {
             get
             {
-                float v = 0;
-                float c = 0;
+                float sum = 0;
+                float count = 0;
                 for (int i = 0, l = resistors.Count; i < l; i++)
                 {
                     Resistor r = resistors[i];
@@ -149,12 +149,12 @@ namespace Zalvivo.Behaviours.Entities
                     {
                         // Unlike Current and Vd, this sums the signed Power, so opposite values
                         // can cancel.
-                        v += r.Power;
-                        c++;
+                        sum += r.Power;
+                        count++;
                     }
                 }
 
-                return (c == 0) ? 0 : (v / c);
+                return (count == 0) ? 0 : (sum / count);
             }
         }
 
@@ -163,15 +163,15 @@ namespace Zalvivo.Behaviours.Entities
         {
             get
             {
-                float v = 0;
-                int c = 0;
+                float sum = 0;
+                int count = 0;
                 for (int i = 0, l = resistors.Count; i < l; i++)
                 {
-                    v += resistors[i].Resistance;
-                    c++;
+                    sum += resistors[i].Resistance;
+                    count++;
                 }
 
-                return (c == 0) ? 0 : (v / c);
+                return (count == 0) ? 0 : (sum / count);
             }
             private set
             {
