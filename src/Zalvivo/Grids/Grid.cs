@@ -84,20 +84,20 @@ namespace Zalvivo.Grids {
 		public void ConvertWorldSpaceToVirtual(float x, float y, ref Point coord) {
 			// Real column c maps to virtual c*(subDiv+1); with subDiv 2 and padding 1, column 3
 			// becomes 9.
-			coord.x = (int)GetCol(x)*subDivColumns	+ (int)GetCol(x)*sectionPaddingWidth;
-			coord.y = (int)GetRow(y)*subDivRows 	+ (int)GetRow(y)*sectionPaddingHeight;
+			coord.x = GetCol(x)*subDivColumns	+ GetCol(x)*sectionPaddingWidth;
+			coord.y = GetRow(y)*subDivRows 	+ GetRow(y)*sectionPaddingHeight;
 		}
 
 		public void ConvertWorldSpaceToReal(float x, float y, ref Point coord) {
-			coord.x = (int)GetCol(x);
-			coord.y = (int)GetRow(y);
+			coord.x = GetCol(x);
+			coord.y = GetRow(y);
 		}
 
         public void SnapWorldSpaceToGrid(float x, float y, ref Vector3 coord) {
             // Rounds to the nearest cell multiple and clamps to ±half the grid size. With width 10
             // and cellWidth 2, x 3.1 becomes 4, and 7 is clamped to 5.
-            coord.x = (int)Mathf.Clamp((float)Math.Round((float)  x  / cellWidth)	* cellWidth   , (Width * PivotX), (Width * 0.5f)  );
-            coord.z = (int)Mathf.Clamp((float)Math.Round((float)(y) / cellHeight)	* cellHeight  , (Height * PivotY), (Height * 0.5f));
+            coord.x = (int)Mathf.Clamp((float)Math.Round(x / cellWidth)	* cellWidth   , (Width * PivotX), (Width * 0.5f)  );
+            coord.z = (int)Mathf.Clamp((float)Math.Round(y / cellHeight)	* cellHeight  , (Height * PivotY), (Height * 0.5f));
         }
 
 		public void ConvertRealCoordToVirtual(int x, int y, ref Point coord) {
@@ -177,13 +177,13 @@ namespace Zalvivo.Grids {
 
 		public float VirtualColSize {
 			get {
-				return (float)cellWidth/(float)subDivColumns;
+				return (float)cellWidth/subDivColumns;
 			}
 		}
 
 		public float VirtualRowSize {
 			get {
-				return (float)cellHeight/(float)subDivRows;
+				return (float)cellHeight/subDivRows;
 			}
 		}
 

@@ -105,11 +105,11 @@ namespace Zalvivo.Sim
 			}
 			
 			// Unites the new points with the current box, so the box can only grow, never shrink.
-			x1 = (int)Math.Min(x, x1);
-			y1 = (int)Math.Min(y, y1);
+			x1 = Math.Min(x, x1);
+			y1 = Math.Min(y, y1);
 			
-			x2 = (int)Math.Max(x + width - 1, x2);
-			y2 = (int)Math.Max(y + height - 1, y2);
+			x2 = Math.Max(x + width - 1, x2);
+			y2 = Math.Max(y + height - 1, y2);
 			
 			SetBounds(x1, y1, x2 - x1 + 1, y2 - y1 + 1);
 		}
