@@ -18,7 +18,7 @@ namespace Zalvivo.Sim.Utils
 
       checkUsed = Branch<int, int>.
         Create((n1, depth) => Convert.ToInt32(used[n1])).
-        Left((n1, depth) => OtherCalc(n1, depth)).
+        Left((n1, depth) => ExpandNode(n1, depth)).
         Right((n1, depth) => false);
 
       checkDepth = Branch<int, int>.
@@ -31,7 +31,7 @@ namespace Zalvivo.Sim.Utils
         Right((n1, depth) => checkUsed.Validate(n1, depth - 1));
 
       // The checks are chained: destination is tested first, then depth, then the used flag, and
-      // only then OtherCalc expands the node.
+      // only then ExpandNode searches on from the node.
       checkDest = Branch<int, int>.
         Create((n1, depth) => (int) Mathf.Clamp01(Mathf.Abs(n1 - dest))).
         Left((n1, depth) => true).
@@ -47,11 +47,11 @@ namespace Zalvivo.Sim.Utils
       circuit = p_circuit;
     }
 
-    public void Reset(FindPathType t, CircuitElement e, int d)
+    public void Reset(FindPathType pathType, CircuitElement firstElement, int destination)
     {
-      dest = d;
-      type = t;
-      firstElm = e;
+      dest = destination;
+      type = pathType;
+      firstElm = firstElement;
       if (used.Length < circuit.NodeList.Count)
       {
         used = new bool[circuit.NodeList.Count];
@@ -68,7 +68,7 @@ namespace Zalvivo.Sim.Utils
       return checkDest.Validate(n1, depth);
     }
 
-    private bool OtherCalc(int n1, int depth)
+    private bool ExpandNode(int n1, int depth)
     {
       // The node stays marked only while its branches are explored. Every return clears it, so
       // other paths may pass through it again.
