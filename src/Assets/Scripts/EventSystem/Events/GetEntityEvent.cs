@@ -60,11 +60,11 @@ namespace Assets.Scripts.EventSystem.Events
                 // This flag ends true only when every nonzero part of filter (base, production,
                 // size) shares a tag with the entity's part. A zero part matches anything.
                 // Entities whose flag ends false are dropped.
-                bool remove = true;
-                remove &= EntityTypeHelper.GetBaseType(filter) == 0 || EntityTypeHelper.HasTag(EntityTypeHelper.GetBaseType(filter), EntityTypeHelper.GetBaseType(entityType));
-                remove &= EntityTypeHelper.GetProductionType(filter) == 0 || EntityTypeHelper.HasTag(EntityTypeHelper.GetProductionType(filter), EntityTypeHelper.GetProductionType(entityType));
-                remove &= EntityTypeHelper.GetSizeType(filter) == 0 || EntityTypeHelper.HasTag(EntityTypeHelper.GetSizeType(filter), EntityTypeHelper.GetSizeType(entityType));
-                if(!remove)
+                bool matches = true;
+                matches &= EntityTypeHelper.GetBaseType(filter) == 0 || EntityTypeHelper.HasTag(EntityTypeHelper.GetBaseType(filter), EntityTypeHelper.GetBaseType(entityType));
+                matches &= EntityTypeHelper.GetProductionType(filter) == 0 || EntityTypeHelper.HasTag(EntityTypeHelper.GetProductionType(filter), EntityTypeHelper.GetProductionType(entityType));
+                matches &= EntityTypeHelper.GetSizeType(filter) == 0 || EntityTypeHelper.HasTag(EntityTypeHelper.GetSizeType(filter), EntityTypeHelper.GetSizeType(entityType));
+                if(!matches)
                 {
                     stageEntities.RemoveAt(i);
                 }
