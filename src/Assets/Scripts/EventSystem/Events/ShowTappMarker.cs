@@ -85,13 +85,13 @@ namespace Assets.Scripts.EventSystem.Events
             switch (Anchor)
             {
                 case type.ENTITY:
-                    ICircuitEntityBehaviour _target;
-                    modules.entities.GetEntityAt<ICircuitEntityBehaviour>(targetCoord, out _target);
-                    if (_target != null)
+                    ICircuitEntityBehaviour entity;
+                    modules.entities.GetEntityAt<ICircuitEntityBehaviour>(targetCoord, out entity);
+                    if (entity != null)
                     {
                         Messenger.Dispatch<CUpdateTappMarker>(new CUpdateTappMarker()
                         {
-                            entity = _target,
+                            entity = entity,
                             show = true,
                             ssOffsett = ssOffsett
                         });
@@ -99,11 +99,11 @@ namespace Assets.Scripts.EventSystem.Events
                     else {
                         // Without an entity at the coordinate, the marker points at the grid
                         // point's world position instead.
-                        Vector3 vector = new Vector3();
-                        modules.level.Grid.ConvertRealCoordToWorldSpace(targetCoord.x, targetCoord.y, ref vector);
+                        Vector3 worldPos = new Vector3();
+                        modules.level.Grid.ConvertRealCoordToWorldSpace(targetCoord.x, targetCoord.y, ref worldPos);
                         Messenger.Dispatch<CUpdateTappMarker>(new CUpdateTappMarker()
                         {
-                            targetVector = vector,
+                            targetVector = worldPos,
                             show = true,
                             ssOffsett = ssOffsett
                         });

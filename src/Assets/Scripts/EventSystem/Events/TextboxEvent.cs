@@ -98,14 +98,13 @@ namespace Assets.Scripts.EventSystem.Events
             switch (Anchor)
             {
                 case type.ENTITY:
-                    // This local hides the _target field inside this case.
-                    ICircuitEntityBehaviour _target;
-                    modules.entities.GetEntityAt<ICircuitEntityBehaviour>(targetCoord, out _target);
-                    if (_target != null)
+                    ICircuitEntityBehaviour entity;
+                    modules.entities.GetEntityAt<ICircuitEntityBehaviour>(targetCoord, out entity);
+                    if (entity != null)
                     {
                         Messenger.Dispatch<CShowTextBox>(new CShowTextBox()
                         {
-                            entity = _target,
+                            entity = entity,
                             text = text,
                             showButton = showButton,
                             buttonLabel = buttonLabel,
@@ -115,11 +114,11 @@ namespace Assets.Scripts.EventSystem.Events
                     else {
                         // With no entity at the coordinate, the box still appears, anchored to the
                         // world position of that grid point.
-                        Vector3 vector = new Vector3();
-                        modules.level.Grid.ConvertRealCoordToWorldSpace(targetCoord.x, targetCoord.y, ref vector);
+                        Vector3 worldPos = new Vector3();
+                        modules.level.Grid.ConvertRealCoordToWorldSpace(targetCoord.x, targetCoord.y, ref worldPos);
                         Messenger.Dispatch<CShowTextBox>(new CShowTextBox()
                         {
-                            targetVector = vector,
+                            targetVector = worldPos,
                             text = text,
                             showButton = showButton,
                             buttonLabel = buttonLabel,
