@@ -45,14 +45,14 @@ namespace Assets.Scripts.EventSystem.Events
                 int cableCount = 0;
                 float cablePower = 0;
 
-                foreach (var neig in neighbours)
+                foreach (var neighbour in neighbours)
                 {
-                    var n = neig as CableBehaviour;
+                    var neighbourCable = neighbour as CableBehaviour;
                     // Only cables that are on count toward cableCount and cablePower.
-                    if (n != null && neig.Data.On)
+                    if (neighbourCable != null && neighbour.Data.On)
                     {
-                        attachedCables.Add(n);
-                        cablePower += n.Current;
+                        attachedCables.Add(neighbourCable);
+                        cablePower += neighbourCable.Current;
                         cableCount++;
                     }
                 }
@@ -87,8 +87,8 @@ namespace Assets.Scripts.EventSystem.Events
                         // each, so a cable with capacity 10 scores the full base and not half of
                         // it.
                         var maxPowerExceeded = cable.Data.maxCapacity < (cablePower / (cableCount - 1));
-                        var x = maxPowerExceeded ? 1f : 0.5f;
-                        cablesToBreak.Add(new KeyValuePair<CableBehaviour, float>(cable, baseCost * x + cable.Current));
+                        var baseFactor = maxPowerExceeded ? 1f : 0.5f;
+                        cablesToBreak.Add(new KeyValuePair<CableBehaviour, float>(cable, baseCost * baseFactor + cable.Current));
                     }
                 }
                 
