@@ -113,7 +113,7 @@ namespace Zalvivo.UI
       targetSize.x = 32;
       targetSize.y = 32;
       
-      Point it = Point.zero;
+      Point coord = Point.zero;
       screenOffset = msg.screenOffset;
       if (msg.uiElement != null)
       {
@@ -132,17 +132,17 @@ namespace Zalvivo.UI
           targetWorld = msg.entity.GetGameObject().transform;
           calculator = CalcTargetWorldPos;
           // The camera zoom only happens for world targets; UI elements are already on screen.
-          modules.level.Grid.ConvertWorldSpaceToReal(targetWorld.position.x, targetWorld.position.z, ref it);
+          modules.level.Grid.ConvertWorldSpaceToReal(targetWorld.position.x, targetWorld.position.z, ref coord);
         }
         else
         {
           targetWorldVector = msg.targetVector;
           calculator = CalcTargetWorldVectorPos;
-          modules.level.Grid.ConvertWorldSpaceToReal(targetWorldVector.x, targetWorldVector.z, ref it);
+          modules.level.Grid.ConvertWorldSpaceToReal(targetWorldVector.x, targetWorldVector.z, ref coord);
         }
 
         CZoomToCoord zoomMsg = new CZoomToCoord();
-        zoomMsg.coord = it;
+        zoomMsg.coord = coord;
         zoomMsg.zoomLevel = CameraZoomLevel.NONE;
         Messenger.Dispatch(zoomMsg);
       }
@@ -199,7 +199,7 @@ namespace Zalvivo.UI
     {
       Vector2 targetScreenPos = calculator();
       Vector2 pivot = new Vector2(0.5f, 0);
-      float r = 0;
+      float angle = 0;
       Vector2 bounds = Vector2.zero;
       float arrowNormalizedWidth = arrow.rect.width / square.rect.width;
       float arrowWidthOffset = (1 - (arrowNormalizedWidth * 2 + 0.08f));
@@ -208,11 +208,11 @@ namespace Zalvivo.UI
       // the test.
       bounds = BoundsOffset(targetScreenPos * scaler.scaleFactor);
       // Target above the band gives y = -1, so the arrow turns 180 degrees; below it stays at 0.
-      r = Mathf.Clamp(bounds.y, -1, 0) * 180;
+      angle = Mathf.Clamp(bounds.y, -1, 0) * 180;
       // With no vertical overshoot the arrow turns by x: -90 degrees for a target to the right, 90
       // for one to the left.
       if (bounds.y == 0)
-        r = bounds.x * -90;
+        angle = bounds.x * -90;
       if (bounds.x != 0 && bounds.y == 0)
       {
         pivot.x = 1 - Mathf.Clamp(bounds.x, 0, 1);
@@ -246,7 +246,7 @@ namespace Zalvivo.UI
         buttonOffset = buttonOffset / scaler.scaleFactor;
         button.transform.localPosition = buttonOffset;
       }
-      arrow.rotation = Quaternion.Euler(0, 0, r);
+      arrow.rotation = Quaternion.Euler(0, 0, angle);
       arrow.localPosition = new Vector3(
         bounds.x * arrow.rect.size.x * -0.2f,
         bounds.y * arrow.rect.size.y * -0.3f,
@@ -287,16 +287,16 @@ namespace Zalvivo.UI
 
       if (result.x != 0 && result.y != 0)
       {
-        float topRightSqrdDist =
+        float xOvershoot =
           result.x < 0 ?
           (coord.x - (bounds.x + bounds.width)) / (Screen.width - (bounds.x + bounds.width)) :
           (bounds.x - coord.x) / (bounds.x);
-        float bottomLeftSqrdDist =
+        float yOvershoot =
           result.y < 0 ?
           (coord.y - (bounds.y + bounds.height)) / (Screen.height - (bounds.y + bounds.height)) :
           (bounds.y - coord.y) / (bounds.y);
 
-        if (topRightSqrdDist < bottomLeftSqrdDist)
+        if (xOvershoot < yOvershoot)
           result.y = 0;
         else
           result.x = 0;
