@@ -85,46 +85,46 @@ namespace Zalvivo.UI
             miniContainer = new GameObject();
             miniContainer.transform.SetParent(transform);
             miniContainer.name = "MiniCards";
-            RectTransform c = miniContainer.AddComponent<RectTransform>();
-            c.anchorMin = new Vector2(0.0f, 0.0f);
-            c.anchorMax = new Vector2(1.0f, 1.0f);
-            c.localScale = Vector3.one;
-            c.localPosition = Vector3.zero;
-            c.offsetMax = new Vector2(0.0f, 0.0f);
-            c.offsetMin = new Vector2(0.0f, 0.0f);
-            c.pivot = new Vector2(0.0f, 1.0f);
+            RectTransform containerRect = miniContainer.AddComponent<RectTransform>();
+            containerRect.anchorMin = new Vector2(0.0f, 0.0f);
+            containerRect.anchorMax = new Vector2(1.0f, 1.0f);
+            containerRect.localScale = Vector3.one;
+            containerRect.localPosition = Vector3.zero;
+            containerRect.offsetMax = new Vector2(0.0f, 0.0f);
+            containerRect.offsetMin = new Vector2(0.0f, 0.0f);
+            containerRect.pivot = new Vector2(0.0f, 1.0f);
             // Moves the container two places back among its siblings so the mini cards draw behind
             // the controls added after it; with fewer than two earlier siblings the index goes
             // below zero.
-            c.SetSiblingIndex(c.GetSiblingIndex() - 2);
+            containerRect.SetSiblingIndex(containerRect.GetSiblingIndex() - 2);
         }
 
 		private void OnAddEventCard(CAddTimelineEventcard msg)
 		{
 
-			EventCardData tmp = new EventCardData ();
-			tmp.evt = msg.evt;
-			tmp.entry = msg.entry;
+			EventCardData card = new EventCardData ();
+			card.evt = msg.evt;
+			card.entry = msg.entry;
 			GameObject go = Instantiate(minicardPrefab, Vector3.zero, Quaternion.identity) as GameObject;
-			tmp.miniCard = go.GetComponent<RectTransform>();
-			tmp.miniCard.SetParent(miniContainer.transform );
-            tmp.miniCard.gameObject.SetActive(true);
+			card.miniCard = go.GetComponent<RectTransform>();
+			card.miniCard.SetParent(miniContainer.transform );
+            card.miniCard.gameObject.SetActive(true);
 
             Vector2 deltaSize = minicardPrefab.GetComponent<RectTransform>().sizeDelta;
-            tmp.miniCard.sizeDelta = deltaSize;
+            card.miniCard.sizeDelta = deltaSize;
 
-			tmp.miniCard.localScale = minicardPrefab.GetComponent<RectTransform>().localScale;
+			card.miniCard.localScale = minicardPrefab.GetComponent<RectTransform>().localScale;
 
 
 			// Timeline time is read as a percentage of screen width, e.g. time 50 puts the card at
 			// half the width.
-			float scaledX = tmp.entry.time / 100.0f;
+			float scaledX = card.entry.time / 100.0f;
 			
 			// Pixel sizes are divided by the scale factor to get canvas units; the 12-unit shift
 			// and the top edge place the card over its timeline slot.
-			tmp.miniCard.anchoredPosition = new Vector2(Camera.main.pixelWidth / canvasScaler.scaleFactor * scaledX - (12 / canvasScaler.scaleFactor),   (Camera.main.pixelHeight / canvasScaler.scaleFactor));
+			card.miniCard.anchoredPosition = new Vector2(Camera.main.pixelWidth / canvasScaler.scaleFactor * scaledX - (12 / canvasScaler.scaleFactor),   (Camera.main.pixelHeight / canvasScaler.scaleFactor));
 			
-			eventCards.Add(tmp);
+			eventCards.Add(card);
 		}
 
 		/// <summary>
@@ -132,9 +132,9 @@ namespace Zalvivo.UI
 		/// </summary>
 		private EventCardData findCard(EventCardEvent evt)
 		{
-			foreach (EventCardData edata in eventCards) {
-				if(edata.evt == evt){
-					return edata;
+			foreach (EventCardData card in eventCards) {
+				if(card.evt == evt){
+					return card;
 				}
 			}
 			return null;
@@ -142,28 +142,28 @@ namespace Zalvivo.UI
 
 		private void OnEventCardTrigger(CTriggerEventcard msg)
 		{
-			EventCardData msg_data = findCard (msg.evt);
-			if (msg_data == null) {
+			EventCardData card = findCard (msg.evt);
+			if (card == null) {
 				D.Err("Triggering a card that was not inited");
 				return;
 			}
 			
-			currentEventCard = msg_data;
-			msg_data.miniCard.gameObject.SetActive(false);
+			currentEventCard = card;
+			card.miniCard.gameObject.SetActive(false);
 			// Play stays paused until StartTime runs at the end of the closing tween.
 			HyperTime.Pause();
 			bigCard.gameObject.SetActive(true);
-			title.text = msg_data.evt.title;
-			body.text = msg_data.evt.text;
+			title.text = card.evt.title;
+			body.text = card.evt.text;
 
 			// A card with no icon reference is treated as a breakdown card, shown with the repair
 			// icon and closed by zooming to the last broken entity.
-			isBreakdownEvent = msg_data.evt.iconRef == null || msg_data.evt.iconRef == string.Empty;
+			isBreakdownEvent = card.evt.iconRef == null || card.evt.iconRef == string.Empty;
 	
 			if(isBreakdownEvent){
 				icon.sprite = SpriteCacher.GetSprite("EventRepair");
 			}else{
-				icon.sprite = SpriteCacher.GetSprite(msg_data.evt.iconRef);
+				icon.sprite = SpriteCacher.GetSprite(card.evt.iconRef);
 			}
 
 			// The card starts flipped, tilted and at 1/15 size on top of its mini card, and tweens
@@ -209,10 +209,10 @@ namespace Zalvivo.UI
 			// there; if no breakdown was reported the card returns like a normal one.
 			if (isBreakdownEvent && lastBreakdownEntity != null) {
 				tweenPos = Camera.main.WorldToScreenPoint(lastBreakdownEntity.GetGameObject().transform.position);
-				CZoomToCoord tzoom = new CZoomToCoord();
-				tzoom.coord = lastBreakdownEntity.Data.Coord;
-				tzoom.zoomLevel = CameraZoomLevel.NONE;
-				Messenger.Dispatch(tzoom);
+				CZoomToCoord zoomMsg = new CZoomToCoord();
+				zoomMsg.coord = lastBreakdownEntity.Data.Coord;
+				zoomMsg.zoomLevel = CameraZoomLevel.NONE;
+				Messenger.Dispatch(zoomMsg);
 			} else {
 
 
