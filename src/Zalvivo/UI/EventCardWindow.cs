@@ -105,7 +105,7 @@ namespace Zalvivo.UI
 			EventCardData card = new EventCardData ();
 			card.evt = msg.evt;
 			card.entry = msg.entry;
-			GameObject go = Instantiate(minicardPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			GameObject go = Instantiate(minicardPrefab, Vector3.zero, Quaternion.identity);
 			card.miniCard = go.GetComponent<RectTransform>();
 			card.miniCard.SetParent(miniContainer.transform );
             card.miniCard.gameObject.SetActive(true);
