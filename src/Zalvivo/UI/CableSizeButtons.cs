@@ -26,9 +26,8 @@ namespace Zalvivo.UI {
 
         void Start ()
         {
-            // This local hides the dictionary field, so the field needs this.
-            var buttons = gameObject.GetComponentsInChildren<SetCableSizeButton>();
-            foreach (var b in buttons)
+            var children = gameObject.GetComponentsInChildren<SetCableSizeButton>();
+            foreach (var b in children)
             {
                 this.buttons.Add(b.size, b);
                 // Every child is counted as active; the first SetHeight call sets the height.
@@ -37,7 +36,7 @@ namespace Zalvivo.UI {
 
             // All buttons are assumed to be the same height as the first; with no children this
             // throws.
-            buttonHeight = (int)buttons[0].GetComponent<RectTransform>().rect.height;
+            buttonHeight = (int)children[0].GetComponent<RectTransform>().rect.height;
       
             Messenger.AddListener<NLevelLoaded>(OnLevelLoaded);
             Messenger.AddListener<CToggleCableButton>(OnToggleCableButton);

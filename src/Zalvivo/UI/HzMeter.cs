@@ -78,10 +78,10 @@ namespace Zalvivo.UI {
 			}
 
 			if (circuit.consumers + circuit.producers > 0) {
-				foreach(ICircuitEntityBehaviour entities in circuit) {
-					if ((entities.Data.Type & (EntityType.PRODUCER | EntityType.CONSUMER)) == 0) continue;
-					selectedBehaviour = entities;
-					if (!entities.Data.On) continue;
+				foreach(ICircuitEntityBehaviour member in circuit) {
+					if ((member.Data.Type & (EntityType.PRODUCER | EntityType.CONSUMER)) == 0) continue;
+					selectedBehaviour = member;
+					if (!member.Data.On) continue;
 					else {
 						return;
 					}

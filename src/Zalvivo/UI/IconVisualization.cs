@@ -41,15 +41,15 @@ namespace Zalvivo.UI {
 					{
 						if(EntityTypeHelper.HasTag(entity.Data.Type,EntityType.SWEDEN))
 						{							
-							SwedenBehaviour cb = entity as SwedenBehaviour;
+							SwedenBehaviour sweden = entity as SwedenBehaviour;
 							// Fill is the share of demand actually met, e.g. 30 of 60 gives 0.5;
 							// zero demand gives 0 so there is no division by zero.
-							fillAmount = (cb.Data.Consumption==0)?0:(cb.ActualConsumption / cb.Data.Consumption);
+							fillAmount = (sweden.Data.Consumption==0)?0:(sweden.ActualConsumption / sweden.Data.Consumption);
 						} 
 						else 
 						{							
-							IConsumer c = entity as IConsumer;
-							fillAmount = (c.Data.Consumption==0)?0:((c.ActualConsumption)/(c.Data.Consumption));
+							IConsumer consumer = entity as IConsumer;
+							fillAmount = (consumer.Data.Consumption==0)?0:((consumer.ActualConsumption)/(consumer.Data.Consumption));
 						}
 					}				
 					Progress = fillAmount;

@@ -237,15 +237,15 @@ namespace Zalvivo.UI
 			// Rounds up so a partial last grid still gets built, e.g. 10 levels with 4 per grid
 			// gives 3 grids.
 			int requiredGrids = Mathf.CeilToInt((float)totalLevels/levelsPerGrid);
-			int ind = 0;
+			int levelIndex = 0;
 			for (int i = 0; i < requiredGrids; i++)
 			{
 				GameObject lvlGrid = GOAssembler.Instantiate(gridPrefab).SetParent(gridContainer, false).gameObject;
 				gridGroups.Add(lvlGrid);
 				
-				for (int j = 0; j < levelsPerGrid && ind < totalLevels; j++, ind++)
+				for (int j = 0; j < levelsPerGrid && levelIndex < totalLevels; j++, levelIndex++)
 				{
-					var levelName = levelList[ind].levelName;
+					var levelName = levelList[levelIndex].levelName;
 					int levelNumber;
 					// The first two characters of the level name must parse as the displayed
 					// number. On failure building stops, leaving any grids made so far.
@@ -392,12 +392,12 @@ namespace Zalvivo.UI
 			// The builder is reused between calls, so it is emptied first.
 			lockedSB.Remove(0, lockedSB.Length);
 			
-			foreach (var str in lockedString)
+			foreach (var templateWord in lockedString)
 			{
-				var tmp = str;
-				tmp = tmp.Replace("[X]", x.ToString());
-				tmp = tmp.Replace("[Y]", y.ToString());
-				lockedSB.Append(tmp);
+				var word = templateWord;
+				word = word.Replace("[X]", x.ToString());
+				word = word.Replace("[Y]", y.ToString());
+				lockedSB.Append(word);
 				lockedSB.Append(" ");
 			}
 

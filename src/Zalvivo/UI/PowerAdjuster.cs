@@ -36,8 +36,8 @@ namespace Zalvivo.UI {
 
         void OnSelectedEntity(NSelectedEntity msg)
         {
-            var p = msg.entity as IProducer;
-            producer = (p != null && p.Data.UserEditable) ? p : null;
+            var selected = msg.entity as IProducer;
+            producer = (selected != null && selected.Data.UserEditable) ? selected : null;
         }
 
         void OnDeselectedEntity(NDeselectedEntity msg)
