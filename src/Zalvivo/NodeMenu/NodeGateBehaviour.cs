@@ -61,17 +61,17 @@ namespace Zalvivo.NodeMenu
             return requiredStars;
         }
 
-        public bool CanAddStars(int num)
+        public bool CanAddStars(int count)
         {
-            return (numStars + num <= requiredStars);
+            return (numStars + count <= requiredStars);
         }
 
         /// <summary>
         /// Sets the count outright rather than adding to it; an opened gate lights up once complete.
         /// </summary>
-        public void AddStars(int num)
+        public void AddStars(int count)
         {
-            numStars = num;
+            numStars = count;
             UpdateLabel();
 
             if (IsComplete())

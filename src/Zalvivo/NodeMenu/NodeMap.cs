@@ -190,8 +190,8 @@ namespace Zalvivo.NodeMenu
         private void Raycast<T>(PointerEventData data, ExecuteEvents.EventFunction<T> pointerEvent) where T : IEventSystemHandler
         {
             // The count may be smaller than the array length; only that many entries are valid.
-            int results = raycaster.Raycast(data, this.results);
-            for (int i = 0; i < results; i++)
+            int hitCount = raycaster.Raycast(data, this.results);
+            for (int i = 0; i < hitCount; i++)
             {
                 ExecuteEvents.Execute(this.results[i].gameObject, data, pointerEvent);
             }

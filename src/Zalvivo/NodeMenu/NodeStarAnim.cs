@@ -60,9 +60,9 @@ namespace Zalvivo.NodeMenu
         {
             float dt = Time.deltaTime;
 
-            int num = animations.Actives.Count;
+            int activeCount = animations.Actives.Count;
             // Walks backwards because Despawn removes entries from Actives during the loop.
-            for (int i = num - 1; i >= 0; i--)
+            for (int i = activeCount - 1; i >= 0; i--)
             {
                 StarAnim anim = animations.Actives[i];
                 if (anim.time >= 1)
@@ -86,12 +86,12 @@ namespace Zalvivo.NodeMenu
             }
         }
 
-        public void AnimateStars(Vector3 fromPos, NodeGateBehaviour[] targets, int num)
+        public void AnimateStars(Vector3 fromPos, NodeGateBehaviour[] targets, int count)
         {
             StarAnim animation;
             NodeGateBehaviour target;
             int numSinceLastOpen = 0;
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < count; i++)
             {
                 target = targets[i];
                 numSinceLastOpen = i > 0 && targets[i - 1] == target ? numSinceLastOpen + 1 : 1;
