@@ -13,7 +13,7 @@ public class LocalizedSprite : MonoBehaviour {
 	Image img;
 
 	void Start() {
-		img = gameObject.GetComponent<Image>() as Image;
+		img = gameObject.GetComponent<Image>();
 		Loc.Get(id, UpdateLabel);
 	}
 

@@ -11,7 +11,7 @@ public class LocalizedText : MonoBehaviour {
 	Text label;
 
 	void Start() {
-		label = gameObject.GetComponent<Text>() as Text;
+		label = gameObject.GetComponent<Text>();
 		Loc.Get(id, UpdateLabel);
 	}
 

@@ -12,7 +12,7 @@ public class LocalizedTextMeshPro : MonoBehaviour {
 	TextMeshPro label;
 
 	void Start() {
-		label = gameObject.GetComponent<TextMeshPro>() as TextMeshPro;
+		label = gameObject.GetComponent<TextMeshPro>();
 		Loc.Get(id, UpdateLabel);
 	}
 

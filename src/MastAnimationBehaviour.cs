@@ -74,7 +74,6 @@ public class MastAnimationBehaviour : MonoBehaviour {
         if (msg.entity == _thisCable && _localParticleSystem == null)
         {
             var instance =
-                (GameObject)
                     Instantiate(overloadParticlePrefab, overloadPoint.position, Quaternion.identity);
                 _localParticleSystem = instance.GetComponent<ParticleSystem>();
 			_localParticleSystem.enableEmission = true;
@@ -88,7 +87,6 @@ public class MastAnimationBehaviour : MonoBehaviour {
             // Each overload creates its own one-shot burst of 30 particles, which is destroyed
             // after the system's duration.
             var instance =
-                (GameObject)
                     Instantiate(overloadParticlePrefab, overloadPoint.position, Quaternion.identity);
                 ParticleSystem particle = instance.GetComponent<ParticleSystem>();
                 particle.Emit(30);
