@@ -288,12 +288,11 @@ public class NotificationWindow : UIBehaviour, ISelectHandler, IPointerClickHand
     {
         get
         {
-            Rect offscreenLimit = new Rect(
+            return new Rect(
                 _offscreenLimitLeft, _offscreenLimitBottom,
                 Screen.width / canvasScaler.scaleFactor - _offscreenLimitLeft - _offscreenLimitRight, 
                 Screen.height / canvasScaler.scaleFactor - _offscreenLimitBottom - _offscreenLimitTop
             );
-            return offscreenLimit;
         }
     }
 

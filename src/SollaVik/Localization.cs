@@ -42,8 +42,7 @@ namespace SollaVik
             // Resources paths carry no extension, so "en.json" is loaded as "Localization/en".
             fileName = Path.GetFileNameWithoutExtension(fileName);
             TextAsset locFile = Resources.Load<TextAsset>(localizationDir + "/" + fileName);
-            var obj = LocalizationHelper.Deserialize<T>(locFile.text);
-            return obj;
+            return LocalizationHelper.Deserialize<T>(locFile.text);
         }
 
         private Localization LoadManifest()

@@ -49,8 +49,7 @@ namespace SollaVik
         public static LocalizationManifest ReadManifest()
         {
             var raw = File.ReadAllText(localizationDir + "/" + manifestFile);
-            var manifest = Deserialize<LocalizationManifest>(raw);
-            return manifest;
+            return Deserialize<LocalizationManifest>(raw);
         }
 
         public static void WriteManifest(LocalizationManifest manifest)
