@@ -271,17 +271,17 @@ public class NotificationWindow : UIBehaviour, ISelectHandler, IPointerClickHand
     private float _offscreenLimitLeft
     {
         get {
-            Qad.value = false;
-            Messenger.Dispatch(Qad);
-            return Qad.value ? 100 : 25;
+            visibleAdjusterQuery.value = false;
+            Messenger.Dispatch(visibleAdjusterQuery);
+            return visibleAdjusterQuery.value ? 100 : 25;
         }
     }
     private float _offscreenLimitRight
     {
         get {
-            Qbt.value = false;
-            Messenger.Dispatch(Qbt);
-            return Qbt.value ? 100 :25;
+            visibleCableButtonsQuery.value = false;
+            Messenger.Dispatch(visibleCableButtonsQuery);
+            return visibleCableButtonsQuery.value ? 100 :25;
         }
     }
     private Rect offscreenLimit
@@ -296,8 +296,8 @@ public class NotificationWindow : UIBehaviour, ISelectHandler, IPointerClickHand
         }
     }
 
-    QVisibleCableButtons Qbt = new QVisibleCableButtons();
-    QVisibleAdjuster Qad = new QVisibleAdjuster();
+    QVisibleCableButtons visibleCableButtonsQuery = new QVisibleCableButtons();
+    QVisibleAdjuster visibleAdjusterQuery = new QVisibleAdjuster();
 
     private void UpdatePosition()
     {
