@@ -74,7 +74,7 @@ public class NotificationWindow : UIBehaviour, ISelectHandler, IPointerClickHand
     private float nextOnTime;
     private bool currentFlashState;
 
-    private bool _on
+    private bool isProducing
     {
         get
         {
@@ -511,7 +511,7 @@ public class NotificationWindow : UIBehaviour, ISelectHandler, IPointerClickHand
             userEditable = p.Data.UserEditable;
         }
 
-        if ((!_on || !producerOn) && !userEditable || displayColor == MonoSingleton<ColorManager>.instance.black)
+        if ((!isProducing || !producerOn) && !userEditable || displayColor == MonoSingleton<ColorManager>.instance.black)
         {
             hzDisplay.color = MonoSingleton<ColorManager>.instance.black;
             iconOnly.Color = MonoSingleton<ColorManager>.instance.black;
