@@ -315,9 +315,9 @@ namespace SyvoTra {
 			// Solves t = dot(n, -origin) / dot(n, dir) for a plane with RefPlane's normal through
 			// the world origin; RefPlane.distance is not used. E.g. origin (0,10,0), dir (0,-1,0),
 			// normal up: t = -10 / -1 = 10, hit (0,0,0).
-			float numerator = Vector3.Dot (RefPlane.normal, (ray.origin + ray.direction) - ray.origin);
-			float denominator = Vector3.Dot (RefPlane.normal, Vector3.zero - ray.origin);
-			float lenRayDir = denominator / numerator;
+			float denominator = Vector3.Dot (RefPlane.normal, (ray.origin + ray.direction) - ray.origin);
+			float numerator = Vector3.Dot (RefPlane.normal, Vector3.zero - ray.origin);
+			float lenRayDir = numerator / denominator;
 
 			return ray.origin + ray.direction * lenRayDir;
 		}
