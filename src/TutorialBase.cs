@@ -6,24 +6,24 @@ using UnityEngine;
 /// </summary>
 public abstract class TutorialBase : MonoBehaviour
 {
-    SollaVik.Messenger.MessageDelegate<NLevelLoaded> del;
+    SollaVik.Messenger.MessageDelegate<NLevelLoaded> levelLoadedHandler;
 
     protected ModuleRefs modules;
 
     void OnEnable() {
         // The delegate is kept in a field so the same instance can be removed later.
-        del = (msg) => {
+        levelLoadedHandler = (msg) => {
             modules = msg.levelManager.Modules;
             Begin();
         };
-        SollaVik.Messenger.AddListener<NLevelLoaded>(del);
+        SollaVik.Messenger.AddListener<NLevelLoaded>(levelLoadedHandler);
 
         SollaVik.Messenger.AddListener<NLevelBeforeUnloading>(OnUnloadLevel);
     }
 
     void OnDisable()
     {
-        SollaVik.Messenger.RemoveListener<NLevelLoaded>(del);
+        SollaVik.Messenger.RemoveListener<NLevelLoaded>(levelLoadedHandler);
         SollaVik.Messenger.RemoveListener<NLevelBeforeUnloading>(OnUnloadLevel);
         End();
     }
