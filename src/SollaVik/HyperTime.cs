@@ -136,13 +136,13 @@ namespace SollaVik
         /// Last paused state seen, kept to detect when the inspector field or HyperTime.paused
         /// changes.
         /// </summary>
-        private bool t_paused;
+        private bool lastPaused;
 
         private void Awake()
         {
             HyperTime.OnPaused += OnPaused;
 
-            t_paused = paused;
+            lastPaused = paused;
         }
 
         private void OnDestroy()
@@ -153,7 +153,7 @@ namespace SollaVik
         void OnPaused()
         {
             paused = HyperTime.paused;
-            t_paused = paused;
+            lastPaused = paused;
         }
 
         private void Update()
@@ -162,9 +162,9 @@ namespace SollaVik
             // overwritten before it is compared.
             paused = HyperTime.paused;
 
-            if(t_paused != paused) 
+            if(lastPaused != paused) 
             {
-                t_paused = paused;
+                lastPaused = paused;
                 
                 if(paused) 
                 {
