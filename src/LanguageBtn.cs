@@ -19,8 +19,8 @@ public class LanguageBtn : MonoBehaviour {
 		transparent = new Color(1f, 1f, 1f, 0.2f);
 	}
 
-	public void SetLanguage(LanguageDefinition l) {
-		lang  = l;
+	public void SetLanguage(LanguageDefinition definition) {
+		lang  = definition;
 		label.text = lang.name;
 		Toggle(Loc.currentLanguage);
 		// Subscribes on every call, so calling SetLanguage twice adds two listeners.
@@ -34,8 +34,8 @@ public class LanguageBtn : MonoBehaviour {
 		Messenger.Dispatch(new CShowPanel(null, UIPanelType.MENU));
 	}
 
-	void Toggle(LanguageDefinition l) {
-		bg.color = lang == l ? Color.white : transparent;
-		label.color = lang == l ? Color.black : Color.white;
+	void Toggle(LanguageDefinition current) {
+		bg.color = lang == current ? Color.white : transparent;
+		label.color = lang == current ? Color.black : Color.white;
 	}
 }
