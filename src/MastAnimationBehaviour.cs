@@ -123,18 +123,18 @@ public class MastAnimationBehaviour : MonoBehaviour {
 		
 	}
 	
-	IEnumerator autodestructParticle(ParticleSystem p, float delay) {
+	IEnumerator autodestructParticle(ParticleSystem particle, float delay) {
 		yield return new WaitForSeconds(delay);
-		Destroy(p.gameObject);
+		Destroy(particle.gameObject);
 	}
 	
 	IEnumerator autodestructParticle(float delay) {
-		ParticleSystem p = _localParticleSystem;
+		ParticleSystem timedEffect = _localParticleSystem;
 		yield return new WaitForSeconds(delay);
         // Connect and remove can each start a timer, and unloading may already have destroyed the
         // effect, so the later timer can find nothing left to destroy. A timer leaves alone an
         // effect that a newer breakdown made after it started.
-        if (_localParticleSystem != p)
+        if (_localParticleSystem != timedEffect)
             yield break;
         if (_localParticleSystem != null)
 	    {
