@@ -67,10 +67,10 @@ namespace SollaVik
         public static GameObject[] FindChildren(Transform parent, string objectName)
         {
             // Direct children only, matched on the exact name.
-            int cc = parent.childCount;
+            int childCount = parent.childCount;
             var found = new List<GameObject>();
 
-            for(int i = 0; i < cc; i ++) 
+            for(int i = 0; i < childCount; i ++) 
             {
                 Transform child = parent.GetChild(i);
                 if(child == null) 
