@@ -53,13 +53,13 @@ public class Tutorial02 : TutorialBase {
 
   void BehaviourTree() {
     IGameEntityBehaviour selected = EntitySelector.CurrentlySelected;
-    var wasSelectedAndUS = (selected != null && EntityTypeHelper.GetBaseType(selected.Data.Type) == EntityType.PRODUCER);
+    var isProducerSelected = (selected != null && EntityTypeHelper.GetBaseType(selected.Data.Type) == EntityType.PRODUCER);
 
     // Always start by hiding the indicator and assessing whether to show it
     hideTapp.Activate();
 
     // While any producer is selected, the hint stays hidden.
-    if(wasSelectedAndUS) {
+    if(isProducerSelected) {
       return;
     }
     

@@ -78,7 +78,7 @@ public class Tutorial03 : TutorialBase
     modules.entities.GetEntities(ref cables);
 
     // Statuses
-    var usProductionsIsConnectedToConsumers = producer != null && modules.circuitMonitor.GetCircuit(producer).consumers > 0;
+    var isProducerConnectedToConsumers = producer != null && modules.circuitMonitor.GetCircuit(producer).consumers > 0;
     var isCableSelected = selected != null && EntityTypeHelper.GetBaseType(selected.Data.Type) == EntityType.CABLE;
     var hasCables = cables.Count > 0;
     var cableOrphan = this.GetCableOrphan(cables);
@@ -102,7 +102,7 @@ public class Tutorial03 : TutorialBase
     hideTapp.Activate();
 
     // Is the production connected to any consumers?
-    if(usProductionsIsConnectedToConsumers) {
+    if(isProducerConnectedToConsumers) {
       return;
     }
 
