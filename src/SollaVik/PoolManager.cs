@@ -48,10 +48,10 @@ namespace SollaVik {
 		/// not an ObjectPool&lt;U&gt;, and Release still removes the key then.
 		/// </summary>
 		public bool Get<U> (T key, out ObjectPool<U> pool) where U : class {
-			object p;
-			if (index.TryGetValue (key, out p)) {
-				pool = p as ObjectPool<U> ;
-				p = null;
+			object stored;
+			if (index.TryGetValue (key, out stored)) {
+				pool = stored as ObjectPool<U> ;
+				stored = null;
 				return true;
 			}
 			pool = null;
