@@ -74,7 +74,7 @@ public class NotificationWindow : UIBehaviour, ISelectHandler, IPointerClickHand
     private float nextOnTime;
     private bool currentFlashState;
 
-    private bool _on
+    private bool isProducing
     {
         get
         {
@@ -271,34 +271,33 @@ public class NotificationWindow : UIBehaviour, ISelectHandler, IPointerClickHand
     private float _offscreenLimitLeft
     {
         get {
-            Qad.value = false;
-            Messenger.Dispatch(Qad);
-            return Qad.value ? 100 : 25;
+            visibleAdjusterQuery.value = false;
+            Messenger.Dispatch(visibleAdjusterQuery);
+            return visibleAdjusterQuery.value ? 100 : 25;
         }
     }
     private float _offscreenLimitRight
     {
         get {
-            Qbt.value = false;
-            Messenger.Dispatch(Qbt);
-            return Qbt.value ? 100 :25;
+            visibleCableButtonsQuery.value = false;
+            Messenger.Dispatch(visibleCableButtonsQuery);
+            return visibleCableButtonsQuery.value ? 100 :25;
         }
     }
     private Rect offscreenLimit
     {
         get
         {
-            Rect offscreenLimit = new Rect(
+            return new Rect(
                 _offscreenLimitLeft, _offscreenLimitBottom,
                 Screen.width / canvasScaler.scaleFactor - _offscreenLimitLeft - _offscreenLimitRight, 
                 Screen.height / canvasScaler.scaleFactor - _offscreenLimitBottom - _offscreenLimitTop
             );
-            return offscreenLimit;
         }
     }
 
-    QVisibleCableButtons Qbt = new QVisibleCableButtons();
-    QVisibleAdjuster Qad = new QVisibleAdjuster();
+    QVisibleCableButtons visibleCableButtonsQuery = new QVisibleCableButtons();
+    QVisibleAdjuster visibleAdjusterQuery = new QVisibleAdjuster();
 
     private void UpdatePosition()
     {
@@ -512,7 +511,7 @@ public class NotificationWindow : UIBehaviour, ISelectHandler, IPointerClickHand
             userEditable = p.Data.UserEditable;
         }
 
-        if ((!_on || !producerOn) && !userEditable || displayColor == MonoSingleton<ColorManager>.instance.black)
+        if ((!isProducing || !producerOn) && !userEditable || displayColor == MonoSingleton<ColorManager>.instance.black)
         {
             hzDisplay.color = MonoSingleton<ColorManager>.instance.black;
             iconOnly.Color = MonoSingleton<ColorManager>.instance.black;
