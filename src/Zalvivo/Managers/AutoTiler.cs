@@ -96,12 +96,12 @@ namespace Zalvivo.Managers
 		/// </summary>
 		private int GetMeshIndex(Point realCoord, List<Point> neighbours)
 		{
-			int num = 0;
-			foreach (Point dataCoord in neighbours)
+			int meshIndex = 0;
+			foreach (Point neighbourCoord in neighbours)
 			{
-				num += CalculateMeshIndex(realCoord, dataCoord);
+				meshIndex += CalculateMeshIndex(realCoord, neighbourCoord);
 			}
-			return num;
+			return meshIndex;
 		}
 
 		private static int CalculateMeshIndex(Point entityCoord, Point neighbourCoord)
