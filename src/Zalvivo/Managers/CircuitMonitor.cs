@@ -223,8 +223,8 @@ namespace Zalvivo.Managers
 		/// </summary>
 		public CircuitData GetCircuit(ICircuitEntityBehaviour entity)
 		{
-			int num = circuitCache.Count;
-			for (int i = 0; i < num; i++)
+			int count = circuitCache.Count;
+			for (int i = 0; i < count; i++)
 			{
 				CircuitData circuit = circuitCache[i];
 				if (circuit.Contains(entity))

@@ -42,8 +42,8 @@ namespace Zalvivo.Managers
 			{
 				return;
 			}
-			int num = circuitEntity.Data.Connections.Length;
-			for (int i = 0; i < num; i++)
+			int connectionCount = circuitEntity.Data.Connections.Length;
+			for (int i = 0; i < connectionCount; i++)
 			{
 				Point point = circuitEntity.Data.Connections[i];
 				// Stored offsets are relative, so Coord is added before comparing with the

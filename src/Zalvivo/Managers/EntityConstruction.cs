@@ -315,12 +315,12 @@ namespace Zalvivo.Managers
         /// </summary>
         private int NumConnections(ICircuitEntityBehaviour entity)
         {
-            int num = 0;
+            int count = 0;
             foreach (var point in entity.Data.Connections)
             {
-                num += point != Point.zero ? 1 : 0;
+                count += point != Point.zero ? 1 : 0;
             }
-            return num;
+            return count;
         }
 
 

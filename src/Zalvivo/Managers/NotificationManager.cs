@@ -170,10 +170,10 @@ namespace Zalvivo.Managers
 		private void OnEntityNotification(NEntityNotification notification)
 		{
 			NotificationWindow window = null;
-			int c = pool.Actives.Count;
+			int count = pool.Actives.Count;
 			GameObject go = null;
 			//Search for active notification window that contains the owner.
-			for (int i = 0; i < c; i++)
+			for (int i = 0; i < count; i++)
 			{
 				go = pool.Actives[i];
 				

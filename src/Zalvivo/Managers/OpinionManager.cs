@@ -300,10 +300,10 @@ namespace Zalvivo.Managers
 		
 		private string GetOpinion(bool positive)
 		{
-			int c = positive ? positiveOpinions.Length : negativeOpinions.Length;			
+			int count = positive ? positiveOpinions.Length : negativeOpinions.Length;			
 			// The clamp stops an index equal to the array length if Random.value returns 1: 1 * 9
 			// = 9 becomes 8.
-			int rand =  Mathf.Min(Mathf.FloorToInt(UnityEngine.Random.value * c), c - 1);
+			int rand =  Mathf.Min(Mathf.FloorToInt(UnityEngine.Random.value * count), count - 1);
 			return positive ? positiveOpinions[rand] : negativeOpinions[rand];
 		}
 		
