@@ -188,15 +188,15 @@ namespace Zalvivo.Managers
             for (int i = 0; i < points.Count; i++)
             {
                 var point = points[i];
-                IGameEntityBehaviour go;
-                if (modules.entities.GetEntityAt<IGameEntityBehaviour>(point, out go))
+                IGameEntityBehaviour neighbour;
+                if (modules.entities.GetEntityAt<IGameEntityBehaviour>(point, out neighbour))
                 {
-                    if (go.Data.Coord == entity.Data.Coord)
+                    if (neighbour.Data.Coord == entity.Data.Coord)
                         continue;
 
                     Messenger.Dispatch(new CSetNotificationIconAlpha()
                     {
-                        entity = go,
+                        entity = neighbour,
                         alpha = 0.3f
                     });
                 }
@@ -246,10 +246,10 @@ namespace Zalvivo.Managers
             // remove broken
             for (int i = neighbours.Count - 1; i >= 0; i--)
             {
-                ICircuitEntityBehaviour ce;
-                if (modules.entities.GetEntityAt<ICircuitEntityBehaviour>(neighbours[i], out ce))
+                ICircuitEntityBehaviour neighbour;
+                if (modules.entities.GetEntityAt<ICircuitEntityBehaviour>(neighbours[i], out neighbour))
                 {
-                    if (TagsUtil.HasTag(ce.Data.Tags, EntityTags.BROKEN)) neighbours.Remove(neighbours[i]);
+                    if (TagsUtil.HasTag(neighbour.Data.Tags, EntityTags.BROKEN)) neighbours.Remove(neighbours[i]);
                 }
             }
 
@@ -265,29 +265,29 @@ namespace Zalvivo.Managers
             for (int i = 0; i < neighbours.Count; i++)
             {
                 var coord = neighbours[i];
-                ICircuitEntityBehaviour go;
-                if (modules.entities.GetEntityAt<ICircuitEntityBehaviour>(coord, out go))
+                ICircuitEntityBehaviour neighbour;
+                if (modules.entities.GetEntityAt<ICircuitEntityBehaviour>(coord, out neighbour))
                 {
                     // The neighbour's own limit applies too. A cable next to the selection that
                     // already has two links gets no button.
-                    int con = IsType(go, EntityType.CABLE) ? 2 : 4;
-                    if (NumConnections(go) < con)
+                    int maxConnections = IsType(neighbour, EntityType.CABLE) ? 2 : 4;
+                    if (NumConnections(neighbour) < maxConnections)
                     {
                         Messenger.Dispatch(new CSetNotificationIconAlpha()
                         {
-                            entity = go,
+                            entity = neighbour,
                             alpha = 0f
                         });
                         var status = GenericStatus.CONNECT;
                         // This CONNECT button may be followed by a CUSTOM button on the same cell.
                         // Both are spawned from the pool, so one cell can use two buttons.
-                        ShowCableConnectButton(coord, status, go, selected);
+                        ShowCableConnectButton(coord, status, neighbour, selected);
 
                         bool canConvert = true;
                         // Two cables of different sizes cannot join, so they get only the CONNECT
                         // button. ShowCableConnectButton gives it the disabled material.
-                        if (EntityTypeHelper.GetBaseType(go.Data.Type) == EntityType.CABLE && EntityTypeHelper.GetBaseType(selected.Data.Type) == EntityType.CABLE
-                            && EntityTypeHelper.GetSizeType(go.Data.Type) != EntityTypeHelper.GetSizeType(selected.Data.Type))
+                        if (EntityTypeHelper.GetBaseType(neighbour.Data.Type) == EntityType.CABLE && EntityTypeHelper.GetBaseType(selected.Data.Type) == EntityType.CABLE
+                            && EntityTypeHelper.GetSizeType(neighbour.Data.Type) != EntityTypeHelper.GetSizeType(selected.Data.Type))
                         {
                             canConvert = false;
                         }
@@ -295,7 +295,7 @@ namespace Zalvivo.Managers
                         if (canConvert)
                         {
                             status = GenericStatus.CUSTOM;
-                            ShowCableConnectButton(coord, status, go, selected);
+                            ShowCableConnectButton(coord, status, neighbour, selected);
                         }
                     }
                 }
@@ -303,7 +303,7 @@ namespace Zalvivo.Managers
                 {
                     // The entity here is null, so ShowCableConnectButton derives the type to build
                     // from EntitySize.
-                    ShowCableConnectButton(coord, GenericStatus.ADD, go, selected);
+                    ShowCableConnectButton(coord, GenericStatus.ADD, neighbour, selected);
                 }
             }
         }
@@ -528,21 +528,21 @@ namespace Zalvivo.Managers
 
 
         /// <summary>
-        /// Returns false when a with b would not be a valid build. Here b is a build size: NONE
+        /// Returns false when neighbourType with buildSize would not be a valid build. Here buildSize is a build size: NONE
         /// means a transformer, anything else means a cable of that size. A transformer is rejected
         /// next to a plain transformer. A cable is rejected next to a cable of another size. Types
         /// with different bases always pass.
         /// </summary>
-        private bool ValidBuildTypes(EntityType a, EntityType b)
+        private bool ValidBuildTypes(EntityType neighbourType, EntityType buildSize)
         {
-			var bType = (EntityTypeHelper.GetSizeType(b) == EntityType.NONE ? EntityType.TRANSFORMER : EntityTypeHelper.SetBaseType(b, EntityType.CABLE));
-            if (EntityTypeHelper.GetBaseType(a) == EntityTypeHelper.GetBaseType(bType))
+			var buildType = (EntityTypeHelper.GetSizeType(buildSize) == EntityType.NONE ? EntityType.TRANSFORMER : EntityTypeHelper.SetBaseType(buildSize, EntityType.CABLE));
+            if (EntityTypeHelper.GetBaseType(neighbourType) == EntityTypeHelper.GetBaseType(buildType))
             {
-                if (EntityTypeHelper.GetSizeType(a) == EntityType.NONE && EntityTypeHelper.GetBaseType(bType) == EntityType.TRANSFORMER)
+                if (EntityTypeHelper.GetSizeType(neighbourType) == EntityType.NONE && EntityTypeHelper.GetBaseType(buildType) == EntityType.TRANSFORMER)
                 {
                     return false;
                 }
-                if (EntityTypeHelper.GetSizeType(a) != EntityType.NONE && EntityTypeHelper.GetSizeType(a) != EntityTypeHelper.GetSizeType(bType))
+                if (EntityTypeHelper.GetSizeType(neighbourType) != EntityType.NONE && EntityTypeHelper.GetSizeType(neighbourType) != EntityTypeHelper.GetSizeType(buildType))
                 {
                     return false;
                 }
@@ -613,12 +613,12 @@ namespace Zalvivo.Managers
 
             foreach (var coord in neighbours)
             {
-				ICircuitEntityBehaviour nt;
-				if (modules.entities.GetEntityAt(coord, out nt))
+				ICircuitEntityBehaviour neighbour;
+				if (modules.entities.GetEntityAt(coord, out neighbour))
 				{
 					// Each neighbour drops its link to this cell, so no connection is left
 					// pointing at a despawned entity.
-					connectionMan.RemoveConnection(nt, entity.Data.Coord);
+					connectionMan.RemoveConnection(neighbour, entity.Data.Coord);
 				}
             }
 
