@@ -597,13 +597,13 @@ namespace Zalvivo.Managers
 		/// <param name="realCoord">Real coord.</param>
 		public void SetPosition (IGameEntityBehaviour ige, Point realCoord)
 		{
-			ICircuitEntityBehaviour cable = ige as ICircuitEntityBehaviour;
-			if(cable != null)
+			ICircuitEntityBehaviour circuitEntity = ige as ICircuitEntityBehaviour;
+			if(circuitEntity != null)
 			{
 				// Circuit pieces also keep a virtual-grid coord, derived from the same real coord.
 				Point virtCoord = Point.zero;
 				modules.level.Grid.ConvertRealCoordToVirtual(realCoord.x, realCoord.y, ref virtCoord);
-				cable.Data.VirtualCoord = new Point(virtCoord.x, virtCoord.y);
+				circuitEntity.Data.VirtualCoord = new Point(virtCoord.x, virtCoord.y);
 			}
 			
 			ige.Data.Coord = new Point(realCoord.x, realCoord.y);
