@@ -867,20 +867,20 @@ namespace Zalvivo.Managers
                 while (lineNode != null)
                 {
                     // Check for switched off cables and update the cables' isConnected value on the line.
-                    ICircuitEntityBehaviour neighbour_1 = lineNode.Value;
+                    ICircuitEntityBehaviour segmentEntity = lineNode.Value;
                     // Producers are skipped because they carry no isConnected or isDisrupted state
                     // here.
-                    if (!EntityTypeHelper.HasTag(neighbour_1.Data.Type, EntityType.PRODUCER)) // Skip producer entities, since they don't have a isConnected and isDisrupted switch.
+                    if (!EntityTypeHelper.HasTag(segmentEntity.Data.Type, EntityType.PRODUCER)) // Skip producer entities, since they don't have a isConnected and isDisrupted switch.
                     {
-                        if (EntityTypeHelper.HasTag(neighbour_1.Data.Type, EntityType.CABLE) && !lineNode.Value.Data.On)
+                        if (EntityTypeHelper.HasTag(segmentEntity.Data.Type, EntityType.CABLE) && !lineNode.Value.Data.On)
                         {
                             // The walk goes on past the switched-off cable, so the cables after it
                             // get this pass's isConnected value too.
                             isDisrupted = true;
                         }
-                        else if (EntityTypeHelper.HasTag(neighbour_1.Data.Type, EntityType.CABLE))
+                        else if (EntityTypeHelper.HasTag(segmentEntity.Data.Type, EntityType.CABLE))
                         {
-                            neighbour_1.isConnected = isLineConnected;
+                            segmentEntity.isConnected = isLineConnected;
                         }
                     }
 
