@@ -1091,18 +1091,18 @@ namespace Zalvivo.Managers
                     targetHashCode = -1;
                 }
 
-                // The thinner width wins. maxHashCode and minHashCode hold the thinner and the
-                // other type, despite the names. For example, small 0.02 meets large 0.04: width
-                // 0.02, maxHashCode small, minHashCode large.
+                // The thinner width wins; thinnerHashCode holds its type and otherHashCode the
+                // other one. For example, small 0.02 meets large 0.04: width 0.02, thinnerHashCode
+                // small, otherHashCode large.
                 float width = sourceCableWidth;
-                int maxHashCode = sourceHashCode;
-                int minHashCode = targetHashCode;
+                int thinnerHashCode = sourceHashCode;
+                int otherHashCode = targetHashCode;
 
                 if (targetCableWidth < sourceCableWidth)
                 {
                     width = targetCableWidth;
-                    maxHashCode = targetHashCode;
-                    minHashCode = sourceHashCode;
+                    thinnerHashCode = targetHashCode;
+                    otherHashCode = sourceHashCode;
                 }
 
                 List<GameObject> wireList = new List<GameObject>() {p1,p2,p3};
@@ -1111,26 +1111,26 @@ namespace Zalvivo.Managers
                 // three. Mixed pairs only drop the middle when the thinner side is small with
                 // medium or medium with large; pairs not listed draw all three.
                 if((sourceHashCode == PowerVizItem.CABLE_SMALL_TYPE && targetHashCode == PowerVizItem.CABLE_SMALL_TYPE)
-                    || (maxHashCode == PowerVizItem.CABLE_SMALL_TYPE && minHashCode == -1)) // Small connect to non-cable
+                    || (thinnerHashCode == PowerVizItem.CABLE_SMALL_TYPE && otherHashCode == -1)) // Small connect to non-cable
                 {
                     wireList[0] = null;
                     wireList[2] = null;
                 }
                 else if((sourceHashCode == PowerVizItem.CABLE_MEDIUM_TYPE && targetHashCode == PowerVizItem.CABLE_MEDIUM_TYPE)
-                    || (maxHashCode == PowerVizItem.CABLE_MEDIUM_TYPE && minHashCode == -1)) // Medium connect to non-cable
+                    || (thinnerHashCode == PowerVizItem.CABLE_MEDIUM_TYPE && otherHashCode == -1)) // Medium connect to non-cable
                 {
                     wireList[1] = null;
                 }
                 else if((sourceHashCode == PowerVizItem.CABLE_LARGE_TYPE && targetHashCode == PowerVizItem.CABLE_LARGE_TYPE)
-                    || (maxHashCode == PowerVizItem.CABLE_LARGE_TYPE && minHashCode == -1)) // Large connect to non-cable
+                    || (thinnerHashCode == PowerVizItem.CABLE_LARGE_TYPE && otherHashCode == -1)) // Large connect to non-cable
                 {
                     // All three wires are drawn.
                 }
-                else if (maxHashCode == PowerVizItem.CABLE_SMALL_TYPE && minHashCode == PowerVizItem.CABLE_MEDIUM_TYPE)
+                else if (thinnerHashCode == PowerVizItem.CABLE_SMALL_TYPE && otherHashCode == PowerVizItem.CABLE_MEDIUM_TYPE)
                 {
                     wireList[1] = null;
                 }
-                else if (maxHashCode == PowerVizItem.CABLE_MEDIUM_TYPE && minHashCode == PowerVizItem.CABLE_LARGE_TYPE)
+                else if (thinnerHashCode == PowerVizItem.CABLE_MEDIUM_TYPE && otherHashCode == PowerVizItem.CABLE_LARGE_TYPE)
                 {
                     wireList[1] = null;
                 }
