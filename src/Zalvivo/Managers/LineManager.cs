@@ -1706,14 +1706,14 @@ namespace Zalvivo.Managers
                         neighbour.Lines[neighbourLineIndex] = tempLineData;
 
                         tempLineData.segments.Clear();
-                        LinkedList<ICircuitEntityBehaviour> guard = new LinkedList<ICircuitEntityBehaviour>();
-                        LinkedListNode<ICircuitEntityBehaviour> guardNode = lineData.segments.Last;
-                        while (guardNode != null)
+                        LinkedList<ICircuitEntityBehaviour> reversedSegments = new LinkedList<ICircuitEntityBehaviour>();
+                        LinkedListNode<ICircuitEntityBehaviour> segmentNode = lineData.segments.Last;
+                        while (segmentNode != null)
                         {
-                            guard.AddLast(guardNode.Value);
-                            guardNode = guardNode.Previous;
+                            reversedSegments.AddLast(segmentNode.Value);
+                            segmentNode = segmentNode.Previous;
                         }
-                        tempLineData.segments = guard;
+                        tempLineData.segments = reversedSegments;
                     }
                     else
                     {
