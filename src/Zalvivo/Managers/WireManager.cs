@@ -211,9 +211,9 @@ namespace Zalvivo.Managers
                 // temporary ground added earlier on its members is taken out again.
                 if (hasProducers && hasConsumers)
                 {
-                    foreach (ICircuitEntityBehaviour dup in dummyCurrents)
+                    foreach (ICircuitEntityBehaviour entity in dummyCurrents)
                     {
-                        RemoveDummySource(dup);
+                        RemoveDummySource(entity);
                     }
                 }
                 else if (!hasProducers && !hasConsumers)
@@ -322,28 +322,28 @@ namespace Zalvivo.Managers
         {
             if (sweden.CircuitElmProd != null)
                 return;
-            Point dir = sweden.Data.VirtualCoord;
+            Point coord = sweden.Data.VirtualCoord;
 
             RemoveGround(sweden, Point.one);
             RemoveDummySource(sweden);
             AddGround(sweden, Point.one, Point.one);
             RemoveCircuitElement<ResistorPower>(sweden.CircuitElmCons);
             sweden.CircuitElmCons = null;
-            sweden.CircuitElmProd = AddCircuitElement<Current>(dir, Point.one, sweden);
+            sweden.CircuitElmProd = AddCircuitElement<Current>(coord, Point.one, sweden);
         }
 
         void PowerOnSwedenCons(Behaviours.Entities.SwedenBehaviour sweden)
         {
             if (sweden.CircuitElmCons != null)
                 return;
-            Point dir = sweden.Data.VirtualCoord;
+            Point coord = sweden.Data.VirtualCoord;
 
             RemoveGround(sweden, Point.one);
             RemoveDummySource(sweden);
             AddGround(sweden, Point.one, Point.one);
             RemoveCircuitElement<Current>(sweden.CircuitElmProd);
             sweden.CircuitElmProd = null;
-            sweden.CircuitElmCons = AddCircuitElement<ResistorPower>(dir, Point.one, sweden);
+            sweden.CircuitElmCons = AddCircuitElement<ResistorPower>(coord, Point.one, sweden);
             // The consumer load is set to a nominal voltage of 0.1, the same value normal
             // consumers use.
             sweden.CircuitElmCons.NominalVoltage = 0.1f;
@@ -386,10 +386,10 @@ namespace Zalvivo.Managers
         /// </summary>
         void PowerOnProducer(IProducer producer)
         {
-            var e = producer as ICircuitEntityBehaviour;
+            var circuitEntity = producer as ICircuitEntityBehaviour;
 
-            var ground = AddGround(e, Point.one, Point.one);
-            producer.CircuitElement = AddCircuitElement<Current>(producer.Data.VirtualCoord, Point.one, e);
+            var ground = AddGround(circuitEntity, Point.one, Point.one);
+            producer.CircuitElement = AddCircuitElement<Current>(producer.Data.VirtualCoord, Point.one, circuitEntity);
             // Production tension is reset so the new source starts from its initial state, not the
             // value from before it was switched off.
             producer.ProductionTension.Reset();
@@ -397,27 +397,27 @@ namespace Zalvivo.Managers
 
         void PowerOffProducer(IProducer producer)
         {
-            var e = producer as ICircuitEntityBehaviour;
-            RemoveGround(e, Point.one);
-            RemoveDummySource(e);
+            var circuitEntity = producer as ICircuitEntityBehaviour;
+            RemoveGround(circuitEntity, Point.one);
+            RemoveDummySource(circuitEntity);
             RemoveCircuitElement<Current>(producer.CircuitElement);
             producer.CircuitElement = null;
         }
 
         void PowerOnConsumer(IConsumer consumer)
         {
-            var e = consumer as ICircuitEntityBehaviour;
-            var ground = AddGround(e, Point.one, Point.one);
+            var circuitEntity = consumer as ICircuitEntityBehaviour;
+            var ground = AddGround(circuitEntity, Point.one, Point.one);
 
-            consumer.CircuitElement = AddCircuitElement<ResistorPower>(consumer.Data.VirtualCoord, Point.one, e);
+            consumer.CircuitElement = AddCircuitElement<ResistorPower>(consumer.Data.VirtualCoord, Point.one, circuitEntity);
             consumer.CircuitElement.NominalVoltage = 0.1f;
         }
 
         void PowerOffConsumer(IConsumer consumer)
         {
-            var e = consumer as ICircuitEntityBehaviour;
-            RemoveGround(e, Point.one);
-            RemoveDummySource(e);
+            var circuitEntity = consumer as ICircuitEntityBehaviour;
+            RemoveGround(circuitEntity, Point.one);
+            RemoveDummySource(circuitEntity);
             RemoveCircuitElement<ResistorPower>(consumer.CircuitElement);
             consumer.CircuitElement = null;
         }
@@ -527,17 +527,17 @@ namespace Zalvivo.Managers
         /// A consumer gets a current source one cell to the right plus a ground there, so its load
         /// has something to draw from; any other entity only gets a ground on its own cell.
         /// </summary>
-        DummyGround AddDummySource(ICircuitEntityBehaviour p)
+        DummyGround AddDummySource(ICircuitEntityBehaviour circuitEntity)
         {
             //dummy for consumers
-            Messenger.Dispatch(new NEntityDisconnectedFromCircuit { entity = p });
-            var cons = p.Data.Type.HasTag(EntityType.CONSUMER);
-            if (cons)
+            Messenger.Dispatch(new NEntityDisconnectedFromCircuit { entity = circuitEntity });
+            var isConsumer = circuitEntity.Data.Type.HasTag(EntityType.CONSUMER);
+            if (isConsumer)
             {
                 return new DummyGround
                 {
-                    source = AddCircuitElement<Current>(p.Data.VirtualCoord + Point.right, Point.left, p),
-                    ground = AddGround(p, Point.right, Point.one)
+                    source = AddCircuitElement<Current>(circuitEntity.Data.VirtualCoord + Point.right, Point.left, circuitEntity),
+                    ground = AddGround(circuitEntity, Point.right, Point.one)
                 };
             }
             else
@@ -545,7 +545,7 @@ namespace Zalvivo.Managers
                 return new DummyGround
                 {
                     source = null,
-                    ground = AddGround(p, Point.zero, Point.right)
+                    ground = AddGround(circuitEntity, Point.zero, Point.right)
                 };
             }
         }
@@ -554,18 +554,18 @@ namespace Zalvivo.Managers
         /// Does nothing when the entity has no temporary part; otherwise it removes the source if
         /// there is one, then the ground, and clears the field so later checks see it as free.
         /// </summary>
-        void RemoveDummySource(ICircuitEntityBehaviour p)
+        void RemoveDummySource(ICircuitEntityBehaviour circuitEntity)
         {
-            if (p.Ground == null)
+            if (circuitEntity.Ground == null)
                 return;
 
-            Messenger.Dispatch(new NEntityConnectedToCircuit { entity = p });
+            Messenger.Dispatch(new NEntityConnectedToCircuit { entity = circuitEntity });
 
-            if (p.Ground.source != null)
-                RemoveCircuitElement<Current>(p.Ground.source);
+            if (circuitEntity.Ground.source != null)
+                RemoveCircuitElement<Current>(circuitEntity.Ground.source);
 
-            RemoveGround(p.Ground.ground);
-            p.Ground = null;
+            RemoveGround(circuitEntity.Ground.ground);
+            circuitEntity.Ground = null;
         }
 
         /// <summary>
@@ -796,8 +796,8 @@ namespace Zalvivo.Managers
                     continue;
 
                 ICircuitEntityBehaviour neighbour;
-                var res = modules.entities.GetEntityAt(entity.Data.Coord + conn, out neighbour);
-                if (res && !neighbour.Data.On)
+                var found = modules.entities.GetEntityAt(entity.Data.Coord + conn, out neighbour);
+                if (found && !neighbour.Data.On)
                     continue;
 
                 count++;
