@@ -342,7 +342,7 @@ namespace Zalvivo.Managers {
             _prevCableCurrent = _cable.Current;
         }
 
-        public void UpdateHouse(ConsumerBehaviour data)
+        public void UpdateHouse(ConsumerBehaviour house)
         {
             if (_prevData != null)
             {
@@ -390,7 +390,7 @@ namespace Zalvivo.Managers {
             }
 
                 // Set building scale depending on actual consumption
-                if (data.Data.On && data.isConnected)
+                if (house.Data.On && house.isConnected)
             {
                 if(_house.ActualConsumption <= 0 || _house.Data.Consumption <= 0)
                 {
@@ -763,7 +763,7 @@ namespace Zalvivo.Managers {
         /// </summary>
         private static Mesh CreateCircleMesh(float diameter, int numOfPoints)
         {
-            float radii = diameter / 2;
+            float radius = diameter / 2;
 
             float deg = 360f / numOfPoints;
 
@@ -773,7 +773,7 @@ namespace Zalvivo.Managers {
             Quaternion rotation = Quaternion.Euler(0, deg, 0);
 
             vertices.Add(new Vector3(0, 0, 0));
-            vertices.Add(new Vector3(0, 0, radii));
+            vertices.Add(new Vector3(0, 0, radius));
             vertices.Add(rotation * vertices[1]);
             triangles.Add(0);
             triangles.Add(1);
@@ -802,8 +802,8 @@ namespace Zalvivo.Managers {
         {
             CreateMesh(data);
 
-            GameObject entMesh = sourceEntity.GetGameObject();
-            Vector3 pos = entMesh.transform.position;
+            GameObject entityGO = sourceEntity.GetGameObject();
+            Vector3 pos = entityGO.transform.position;
             // The pulse is kept just above the ground plane, below the 0.01 height of the scripted
             // quads.
             pos.y = 0.0005f;
@@ -831,15 +831,15 @@ namespace Zalvivo.Managers {
         public void AnimatePulseFromStart(PulseData data, Action<PulseData> callback)
         {
             _currentPulseData = data;
-			GameObject entMesh = data.currentNode.Value.GetGameObject();
+			GameObject entityGO = data.currentNode.Value.GetGameObject();
             CableBehaviour cable = data.currentCable;
             GameObject pulseGO = data.pulseGO;
 
             SetPulseColour(cable);
 
             //Find direction between, and offset by half a grid cell
-            float centerX = cable.transform.position.x - entMesh.transform.position.x;
-            float centerZ = cable.transform.position.z - entMesh.transform.position.z;
+            float centerX = cable.transform.position.x - entityGO.transform.position.x;
+            float centerZ = cable.transform.position.z - entityGO.transform.position.z;
 
             // The pulse heads for the edge of this cable's cell that faces the source. If the
             // entity is at x 0 and the cable at x 1, the target is x 0.5.
