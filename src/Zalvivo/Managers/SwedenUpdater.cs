@@ -31,11 +31,11 @@ namespace Zalvivo.Managers
 			if(!EntityTypeHelper.HasTag(msg.entity.Data.Type, EntityType.SWEDEN))
 				return;
 
-			SwedenDefinition s = msg.entity.Data as SwedenDefinition;
+			SwedenDefinition definition = msg.entity.Data as SwedenDefinition;
 
 			// A newly spawned entity that is only SWEDEN gets the producer role.
-			if (EntityTypeHelper.GetBaseType(s.Type) == EntityType.SWEDEN) {
-				s.Type = EntityType.SWEDEN | EntityType.PRODUCER;
+			if (EntityTypeHelper.GetBaseType(definition.Type) == EntityType.SWEDEN) {
+				definition.Type = EntityType.SWEDEN | EntityType.PRODUCER;
 			}
 		}
 		
@@ -47,13 +47,13 @@ namespace Zalvivo.Managers
 			
 			SwedenDefinition sData = sweden.Data;
 			EntityNotificationType notificationType = EntityNotificationType.NONE;
-			bool log = false;
+			bool show = false;
 			
 			if (EntityTypeHelper.HasTag(sData.Type, EntityType.PRODUCER))
 			{
 				sweden.CircuitElmProd.SetCurrentValue(sData.ActualProduction);
 				notificationType = EntityNotificationType.PRODUCER;
-				log = true;
+				show = true;
 			}
 			
 			if (EntityTypeHelper.HasTag(sData.Type, EntityType.CONSUMER))
@@ -63,12 +63,12 @@ namespace Zalvivo.Managers
 				// A consumer shortage overrides the producer notification when both roles are set.
 				if ((sData.Consumption - sweden.ActualConsumption) > 0.0f)
 				{
-					log = true;
+					show = true;
 					notificationType = EntityNotificationType.POWER_SHORTAGE;
 				}
 			}
 			
-			this.entityUpdater.Notify(sweden, log, notificationType);
+			this.entityUpdater.Notify(sweden, show, notificationType);
 		}
 	}
 }
