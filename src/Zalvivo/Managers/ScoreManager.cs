@@ -181,17 +181,17 @@ namespace Zalvivo.Managers
 				} 
 			}
 
-			int index = 0;
-			float Hz = 0f;
+			int countedCircuits = 0;
+			float hzOffset = 0f;
 			bool perfectHz = true;
 			bool hzOverProd = false; 
 			bool hzUnderProd = false; 
 
 			this.circuitColl = modules.circuitMonitor.GetCircuits(); 
 			{
-				int i = circuitColl.Count;
+				int circuitCount = circuitColl.Count;
 				
-				for (int j = 0; j < i; ++j)
+				for (int j = 0; j < circuitCount; ++j)
 				{
 					CircuitData circ = circuitColl[j];
 					
@@ -202,7 +202,7 @@ namespace Zalvivo.Managers
 				
 					// Offset from the perfect frequency, clamped to the given bounds and halved;
 					// its absolute value is averaged over circuits below.
-					float hz = Mathf.Clamp(circ.Hz - HzMonitor.perfectHz, HzMonitor.minHz - HzMonitor.perfectHz, HzMonitor.maxHz - HzMonitor.perfectHz) / 2f;
+					float circuitOffset = Mathf.Clamp(circ.Hz - HzMonitor.perfectHz, HzMonitor.minHz - HzMonitor.perfectHz, HzMonitor.maxHz - HzMonitor.perfectHz) / 2f;
 					
 					if (circ.Hz < HzMonitor.underProduction)
 					{
@@ -213,22 +213,22 @@ namespace Zalvivo.Managers
 						hzOverProd = true;
 					}
 					
-					Hz += Mathf.Abs(hz);
-					index++;
+					hzOffset += Mathf.Abs(circuitOffset);
+					countedCircuits++;
 				}
 			}
 
 			int overloadedLinesAmount = OverloadedLines(); 
 			bool overLoaded = overloadedLinesAmount > 0;
 			
-			if (index > 0)
+			if (countedCircuits > 0)
 			{
-				Hz /= index;
+				hzOffset /= countedCircuits;
 			}
 			else
 			{
 				// With no circuits the average is set to 2, which gives a strong negative delta.
-				Hz = 2f;
+				hzOffset = 2f;
 			}
 
 			if (perfectHz)
@@ -237,7 +237,7 @@ namespace Zalvivo.Managers
 			}
 			else
 			{
-				if (Hz < 0.3f)
+				if (hzOffset < 0.3f)
 				{
 					delta = 0;
 				}
@@ -245,7 +245,7 @@ namespace Zalvivo.Managers
 				{
 					// Deviations below 0.3 neither gain nor lose; above it progress drops
 					// linearly, e.g. 1.0 gives -0.994 times the speed.
-					delta = -((Hz - 0.3f) * 1.42f * progressSpeed);
+					delta = -((hzOffset - 0.3f) * 1.42f * progressSpeed);
 				}
 			}
 
