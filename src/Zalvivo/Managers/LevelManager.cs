@@ -34,8 +34,8 @@ namespace Zalvivo.Managers {
 
 		public delegate void UpdateDelegate ();
 
-		public LevelManager (Transform prnt, ModuleRefs modRefs) {
-			this.parent = prnt;
+		public LevelManager (Transform parent, ModuleRefs modRefs) {
+			this.parent = parent;
 			currentLevel = null;
 
 			this.modules = modRefs;
