@@ -106,11 +106,9 @@ namespace Zalvivo.Managers
 
 		private static int CalculateMeshIndex(Point entityCoord, Point neighbourCoord)
 		{
-			int num = 0;
 			// Bits are up 1, right 2, down 4, left 8. y is tested before x, so a diagonal
 			// neighbour counts as vertical. A neighbour on the same point gives 0.
-			num += (neighbourCoord.y > entityCoord.y ? 1 : ((neighbourCoord.x > entityCoord.x) ? 2 : ((neighbourCoord.y < entityCoord.y) ? 4 : ((neighbourCoord.x < entityCoord.x) ? 8 : 0))));
-			return num;
+			return (neighbourCoord.y > entityCoord.y ? 1 : ((neighbourCoord.x > entityCoord.x) ? 2 : ((neighbourCoord.y < entityCoord.y) ? 4 : ((neighbourCoord.x < entityCoord.x) ? 8 : 0))));
 		}
 	}
 }

@@ -558,12 +558,10 @@ namespace Zalvivo.Managers
 		/// </summary>
 		private bool CanAfford()
 		{
-			var amount = 0;
 			currencyAvailable.type = CurrencyType.DEFAULT.SetSameSizeAs(EntitySize);
 			Messenger.Dispatch(currencyAvailable);
-			amount += currencyAvailable.amount;
 
-			return amount > 0;
+			return currencyAvailable.amount > 0;
 		}
         private void UpdateCurrency(int amount, GenericStatus status, EntityType entityType)
         {
@@ -901,9 +899,7 @@ namespace Zalvivo.Managers
         {
             List<ICircuitEntityBehaviour> neighbours = new List<ICircuitEntityBehaviour>(4);
             modules.entities.GetNeighbours(coord, ref neighbours);
-            var sorted = modules.entities.SortEntities(neighbours);
-
-            return sorted;
+            return modules.entities.SortEntities(neighbours);
         }
 
         /// <summary>

@@ -386,9 +386,7 @@ namespace Zalvivo.Managers
 				{
 					// Each call gets its own clone, so changing the result never touches the
 					// shared default.
-					var clone = def.Clone();
-
-					return clone;
+					return def.Clone();
 				}
 			}
 

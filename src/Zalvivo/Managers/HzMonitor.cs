@@ -155,8 +155,7 @@ namespace Zalvivo.Managers {
 			if (hz == 100) {
 				return MonoSingleton<ColorManager>.instance.black;
 			}
-			Color hzColor = hzGradient.Evaluate (hz/100.0f);
-			return hzColor;
+			return hzGradient.Evaluate (hz/100.0f);
 		}
 	}
 }

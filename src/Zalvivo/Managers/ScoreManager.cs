@@ -441,8 +441,7 @@ namespace Zalvivo.Managers
 			do
 			{
 				count++;
-				uint oldValue = value/10;
-				value = oldValue;
+				value /= 10;
 			} while (value >= 1); //repeat till the value is 0
 
 			return count;

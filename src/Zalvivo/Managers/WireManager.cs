@@ -388,7 +388,7 @@ namespace Zalvivo.Managers
         {
             var circuitEntity = producer as ICircuitEntityBehaviour;
 
-            var ground = AddGround(circuitEntity, Point.one, Point.one);
+            AddGround(circuitEntity, Point.one, Point.one);
             producer.CircuitElement = AddCircuitElement<Current>(producer.Data.VirtualCoord, Point.one, circuitEntity);
             // Production tension is reset so the new source starts from its initial state, not the
             // value from before it was switched off.
@@ -407,7 +407,7 @@ namespace Zalvivo.Managers
         void PowerOnConsumer(IConsumer consumer)
         {
             var circuitEntity = consumer as ICircuitEntityBehaviour;
-            var ground = AddGround(circuitEntity, Point.one, Point.one);
+            AddGround(circuitEntity, Point.one, Point.one);
 
             consumer.CircuitElement = AddCircuitElement<ResistorPower>(consumer.Data.VirtualCoord, Point.one, circuitEntity);
             consumer.CircuitElement.NominalVoltage = 0.1f;
@@ -452,10 +452,9 @@ namespace Zalvivo.Managers
                 return;
 
             //remove wire going from 'cable' and 'neighbour'
-            Circuit s = circuit;
             // Only the single wire between the cable and the chosen neighbour is removed; the
             // cable's other links stay in place.
-            CircuitElement wire = s.GetElement(cable.Data.VirtualCoord.x, cable.Data.VirtualCoord.y, neighbour.Data.VirtualCoord.x, neighbour.Data.VirtualCoord.y);
+            CircuitElement wire = circuit.GetElement(cable.Data.VirtualCoord.x, cable.Data.VirtualCoord.y, neighbour.Data.VirtualCoord.x, neighbour.Data.VirtualCoord.y);
             circuit.RemoveElement(wire);
             DisconnectNeighbour(neighbour, cable, new List<CircuitElement>() { wire });
 
