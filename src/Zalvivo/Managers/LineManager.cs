@@ -1203,17 +1203,17 @@ namespace Zalvivo.Managers
         /// When the 2 cables are laying end to end the sag points jumps from up to down at the middle point, so the points is re-assigned to fit the sag.
         /// </summary>
         /// <returns><c>true</c>, if wire points was sorted, <c>false</c> otherwise.</returns>
-        /// <param name="list1">List1.</param>
-        /// <param name="list2">List2.</param>
-        /// <param name="sortedList1">Sorted list1.</param>
-        /// <param name="sortedList2">Sorted list2.</param>
-        private bool SortWirePoints(List<Transform> list1, List<Transform> list2, ref List<Transform> sortedList1, ref List<Transform> sortedList2)
+        /// <param name="sourceWirePoints">Source wire points.</param>
+        /// <param name="targetWirePoints">Target wire points.</param>
+        /// <param name="sortedSourcePoints">Sorted source points.</param>
+        /// <param name="sortedTargetPoints">Sorted target points.</param>
+        private bool SortWirePoints(List<Transform> sourceWirePoints, List<Transform> targetWirePoints, ref List<Transform> sortedSourcePoints, ref List<Transform> sortedTargetPoints)
         {
-            Vector3 rot1a = (list1[1].position - list1[0].position).normalized;
-            Vector3 rot1b = (list1[1].position - list1[2].position).normalized;
+            Vector3 rot1a = (sourceWirePoints[1].position - sourceWirePoints[0].position).normalized;
+            Vector3 rot1b = (sourceWirePoints[1].position - sourceWirePoints[2].position).normalized;
 
-            Vector3 rot2a = (list2[1].position - list2[0].position).normalized;
-            Vector3 rot2b = (list2[1].position - list2[2].position).normalized;
+            Vector3 rot2a = (targetWirePoints[1].position - targetWirePoints[0].position).normalized;
+            Vector3 rot2b = (targetWirePoints[1].position - targetWirePoints[2].position).normalized;
 
             // Exact equality with 1 means axis-aligned; a tiny float error sends a straight cable
             // to the angled or fallback branch.
@@ -1221,28 +1221,28 @@ namespace Zalvivo.Managers
             {
                 if (rot1a.x > rot1b.x) // Positive facing
                 {
-                    sortedList1.Add(list1[0]);
-                    sortedList1.Add(list1[1]);
-                    sortedList1.Add(list1[2]);
+                    sortedSourcePoints.Add(sourceWirePoints[0]);
+                    sortedSourcePoints.Add(sourceWirePoints[1]);
+                    sortedSourcePoints.Add(sourceWirePoints[2]);
                 }
                 else
                 {
-                    sortedList1.Add(list1[2]);
-                    sortedList1.Add(list1[1]);
-                    sortedList1.Add(list1[0]);
+                    sortedSourcePoints.Add(sourceWirePoints[2]);
+                    sortedSourcePoints.Add(sourceWirePoints[1]);
+                    sortedSourcePoints.Add(sourceWirePoints[0]);
                 }
 
                 if (rot2a.x > rot2b.x) // Positive facing
                 {
-                    sortedList2.Add(list2[0]);
-                    sortedList2.Add(list2[1]);
-                    sortedList2.Add(list2[2]);
+                    sortedTargetPoints.Add(targetWirePoints[0]);
+                    sortedTargetPoints.Add(targetWirePoints[1]);
+                    sortedTargetPoints.Add(targetWirePoints[2]);
                 }
                 else
                 {
-                    sortedList2.Add(list2[2]);
-                    sortedList2.Add(list2[1]);
-                    sortedList2.Add(list2[0]);
+                    sortedTargetPoints.Add(targetWirePoints[2]);
+                    sortedTargetPoints.Add(targetWirePoints[1]);
+                    sortedTargetPoints.Add(targetWirePoints[0]);
                 }
 
                 return true;
@@ -1251,28 +1251,28 @@ namespace Zalvivo.Managers
             {
                 if (rot1a.z > rot1b.z) // Positive facing
                 {
-                    sortedList1.Add(list1[0]);
-                    sortedList1.Add(list1[1]);
-                    sortedList1.Add(list1[2]);
+                    sortedSourcePoints.Add(sourceWirePoints[0]);
+                    sortedSourcePoints.Add(sourceWirePoints[1]);
+                    sortedSourcePoints.Add(sourceWirePoints[2]);
                 }
                 else
                 {
-                    sortedList1.Add(list1[2]);
-                    sortedList1.Add(list1[1]);
-                    sortedList1.Add(list1[0]);
+                    sortedSourcePoints.Add(sourceWirePoints[2]);
+                    sortedSourcePoints.Add(sourceWirePoints[1]);
+                    sortedSourcePoints.Add(sourceWirePoints[0]);
                 }
 
                 if (rot2a.z > rot2b.z) // Positive facing
                 {
-                    sortedList2.Add(list2[0]);
-                    sortedList2.Add(list2[1]);
-                    sortedList2.Add(list2[2]);
+                    sortedTargetPoints.Add(targetWirePoints[0]);
+                    sortedTargetPoints.Add(targetWirePoints[1]);
+                    sortedTargetPoints.Add(targetWirePoints[2]);
                 }
                 else
                 {
-                    sortedList2.Add(list2[2]);
-                    sortedList2.Add(list2[1]);
-                    sortedList2.Add(list2[0]);
+                    sortedTargetPoints.Add(targetWirePoints[2]);
+                    sortedTargetPoints.Add(targetWirePoints[1]);
+                    sortedTargetPoints.Add(targetWirePoints[0]);
                 }
 
                 return true;
@@ -1280,33 +1280,33 @@ namespace Zalvivo.Managers
             else if (Mathf.Abs(rot1a.z) < 1f && Mathf.Abs(rot1a.z) > 0f && Mathf.Abs(rot2a.z) < 1f && Mathf.Abs(rot2a.z) > 0f)
             {
                 // Angled cables.
-                Vector3 p1Pos = list1[0].position;
-                Vector3 p3Pos = list1[2].position;
+                Vector3 sourceFirstPos = sourceWirePoints[0].position;
+                Vector3 sourceLastPos = sourceWirePoints[2].position;
 
-                Vector3 p2Pos = list2[0].position;
+                Vector3 targetFirstPos = targetWirePoints[0].position;
 
                 // Rounding to 0.1 allows small position error when matching ends.
-                if (Math.Round(p1Pos.x, 1) == Math.Round(p2Pos.x, 1) || Math.Round(p1Pos.z, 1) == Math.Round(p2Pos.z, 1))
+                if (Math.Round(sourceFirstPos.x, 1) == Math.Round(targetFirstPos.x, 1) || Math.Round(sourceFirstPos.z, 1) == Math.Round(targetFirstPos.z, 1))
                 {
                     // Assigning replaces the caller's lists with the cables' own WirePoints lists,
                     // not copies.
-                    sortedList1 = list1;
-                    sortedList2 = list2;
+                    sortedSourcePoints = sourceWirePoints;
+                    sortedTargetPoints = targetWirePoints;
                 }
-                else if (Math.Round(p3Pos.x, 1) == Math.Round(p2Pos.x, 1) || Math.Round(p3Pos.z, 1) == Math.Round(p2Pos.z, 1))
+                else if (Math.Round(sourceLastPos.x, 1) == Math.Round(targetFirstPos.x, 1) || Math.Round(sourceLastPos.z, 1) == Math.Round(targetFirstPos.z, 1))
                 {
-                    sortedList1.Add(list1[2]);
-                    sortedList1.Add(list1[1]);
-                    sortedList1.Add(list1[0]);
+                    sortedSourcePoints.Add(sourceWirePoints[2]);
+                    sortedSourcePoints.Add(sourceWirePoints[1]);
+                    sortedSourcePoints.Add(sourceWirePoints[0]);
 
-                    sortedList2 = list2;
+                    sortedTargetPoints = targetWirePoints;
                 }
                 else
                 {
                     D.Log("WTF - THIS SHOULDN'T HAPPEN");
 
-                    sortedList1 = list1;
-                    sortedList2 = list2;
+                    sortedSourcePoints = sourceWirePoints;
+                    sortedTargetPoints = targetWirePoints;
 
                     return false;
                 }
@@ -1316,8 +1316,8 @@ namespace Zalvivo.Managers
 
             // Fallback keeps the original order, for example vertical offsets or mixed
             // orientations.
-            sortedList1 = list1;
-            sortedList2 = list2;
+            sortedSourcePoints = sourceWirePoints;
+            sortedTargetPoints = targetWirePoints;
 
             return true;
         }
