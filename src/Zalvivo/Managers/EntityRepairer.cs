@@ -116,18 +116,18 @@ namespace Zalvivo.Managers
 		
 		private RepairJob AddRepairJob(IGameEntityBehaviour entity, float duration)
 		{
-			RepairJob nj = null;
-			if(!jobs.Spawn(ref nj))
+			RepairJob job = null;
+			if(!jobs.Spawn(ref job))
 				return null;
 
-			nj.duration = duration;
-			nj.remainingTime = duration;
-			nj.progress = 0;
-			nj.entity = entity;
+			job.duration = duration;
+			job.remainingTime = duration;
+			job.progress = 0;
+			job.entity = entity;
 
 			Messenger.Dispatch(new NRepairJobUpdated(){entity = entity, status = GenericStatus.BEGIN });
 
-			return nj;
+			return job;
 		}
 		
 		/// <summary>
