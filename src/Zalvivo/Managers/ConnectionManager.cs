@@ -36,7 +36,7 @@ namespace Zalvivo.Managers
 			}
 		}
 
-		public void RemoveConnection(ICircuitEntityBehaviour circuitEntity, Point rm)
+		public void RemoveConnection(ICircuitEntityBehaviour circuitEntity, Point removedCoord)
 		{
 			if (circuitEntity == null)
 			{
@@ -48,7 +48,7 @@ namespace Zalvivo.Managers
 				Point point = circuitEntity.Data.Connections[i];
 				// Stored offsets are relative, so Coord is added before comparing with the
 				// absolute point. Every matching slot is cleared.
-				if (point + circuitEntity.Data.Coord == rm)
+				if (point + circuitEntity.Data.Coord == removedCoord)
 				{
 					circuitEntity.Data.Connections[i] = Point.zero;
 				}

@@ -28,7 +28,7 @@ namespace Zalvivo.Managers {
 
             // Types with no registered validator fall back to this one, so they never accept a new
             // connection.
-            nullValidator = (ICircuitEntityBehaviour neighbour, Point entity) => {
+            nullValidator = (ICircuitEntityBehaviour neighbour, Point entityCoord) => {
                 return false;
             };
         }
