@@ -222,8 +222,8 @@ namespace Zalvivo.Managers
 		/// </summary>
 		public IGameEntityBehaviour Spawn(EntityType entType)
 		{
-			IGameEntityDefinition ent = GetDefinition(entType);
-			if (ent == null)
+			IGameEntityDefinition definition = GetDefinition(entType);
+			if (definition == null)
 			{
 				D.Warn("EntityManager could not find a definition for " + entType);
 				return null;
@@ -231,7 +231,7 @@ namespace Zalvivo.Managers
 
 			// A fresh definition from GetDefinition already holds defaults, so copying them again
 			// is skipped.
-			return Spawn(ent, true);
+			return Spawn(definition, true);
 		}
 		
 		/// <summary>
@@ -239,14 +239,14 @@ namespace Zalvivo.Managers
 		/// </summary>
 		public T Spawn<T>(EntityType type) where T : IGameEntityBehaviour
 		{
-			IGameEntityDefinition ge = GetDefinition(type);
+			IGameEntityDefinition definition = GetDefinition(type);
 			
-			if(ge == null)
+			if(definition == null)
 			{
 				D.Warn("EntityManager could not find a definition for " + type);
 				return default(T);
 			}
-			return Spawn<T>(ge, true);
+			return Spawn<T>(definition, true);
 		}
 		
 		/// <summary>
@@ -292,13 +292,13 @@ namespace Zalvivo.Managers
 			// Logic data copying
 			if(!isDefault)
 			{
-				var defaultEntity = GetDefinition(type);
-				if(defaultEntity == null)
+				var defaultDefinition = GetDefinition(type);
+				if(defaultDefinition == null)
 				{
 					D.Warn("EntityManager could not find a default for " + type);
 				}else{
 					// Copies default values onto this new logic
-					definition.FillDefaultValues(defaultEntity);
+					definition.FillDefaultValues(defaultDefinition);
 				}
 			}
 
