@@ -611,21 +611,21 @@ namespace Zalvivo.Managers {
         private void CreateMesh(PowerVizType vizType, MeshType meshType, float width = -1, float height = -1, float offsetX = 0, float offsetY = 0)
         {
             GameObject parent = _children[(int)vizType];
-            Mesh outlineMesh = null;
+            Mesh mesh = null;
 
             bool modScale = false;
             switch (meshType)
             {
                 case MeshType.Circle:
                     modScale = false;
-                    outlineMesh = CreateCircleMesh(width == -1 ? _grid.CellWidth : width, 20);
+                    mesh = CreateCircleMesh(width == -1 ? _grid.CellWidth : width, 20);
                     break;
                 case MeshType.DottedCircle:
                     modScale = true;
-                    outlineMesh = ResourceManager.LoadMesh("DottedLine");
+                    mesh = ResourceManager.LoadMesh("DottedLine");
                     break;
                 case MeshType.ScriptedMesh:
-                    outlineMesh = CreateSimpleMesh(width == -1 ? _grid.CellWidth : width, height == -1 ? _grid.CellHeight : height, offsetX, offsetY);
+                    mesh = CreateSimpleMesh(width == -1 ? _grid.CellWidth : width, height == -1 ? _grid.CellHeight : height, offsetX, offsetY);
                     break;
                 default:
                     break;
@@ -634,8 +634,8 @@ namespace Zalvivo.Managers {
             if (modScale)
                 parent.transform.localScale = new Vector3(width == -1 ? 1 : width, parent.transform.localScale.y, height == -1 ? 1 : height);
 
-            AddMesh(vizType, outlineMesh);
-            _meshes.Add((int)vizType, outlineMesh);
+            AddMesh(vizType, mesh);
+            _meshes.Add((int)vizType, mesh);
         }
 
         /// <summary>
