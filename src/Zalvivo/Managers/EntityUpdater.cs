@@ -46,11 +46,11 @@ namespace Zalvivo.Managers
 		{
 			// Newly placed producers and consumers pick up the current weather right away instead
 			// of waiting for the next weather change.
-			var e = msg.entity;
-			if(e is IProducer)
-				modules.weather.UpdateProducer(e as IProducer);
-			if(e is IConsumer)
-				modules.weather.UpdateConsumer(e as IConsumer);
+			var entity = msg.entity;
+			if(entity is IProducer)
+				modules.weather.UpdateProducer(entity as IProducer);
+			if(entity is IConsumer)
+				modules.weather.UpdateConsumer(entity as IConsumer);
 		}
 
 		/// <summary>
@@ -62,19 +62,19 @@ namespace Zalvivo.Managers
 			entities.Clear();
 			modules.entities.GetEntities<IGameEntityBehaviour>(ref entities);
 			
-			IGameEntityBehaviour e = null;
+			IGameEntityBehaviour entity = null;
 			for (int i = 0, n = entities.Count; i < n; i++)
 			{
-				e = entities[i];
+				entity = entities[i];
 
-				if(e is IProducer)
-					producers.Update(e as IProducer);
-				if(e is IConsumer)
-					consumers.Update(e as IConsumer);
-				if(e is CableBehaviour)
-					cables.Update(e as CableBehaviour);
-				if(e is SwedenBehaviour)
-					sweden.Update(e as SwedenBehaviour);
+				if(entity is IProducer)
+					producers.Update(entity as IProducer);
+				if(entity is IConsumer)
+					consumers.Update(entity as IConsumer);
+				if(entity is CableBehaviour)
+					cables.Update(entity as CableBehaviour);
+				if(entity is SwedenBehaviour)
+					sweden.Update(entity as SwedenBehaviour);
 
 			}
 		}
