@@ -101,9 +101,9 @@ namespace Zalvivo.Managers {
         /// Lookup uses the base type, so subtypes share the validator of their base type.
         /// </summary>
         private static Validator GetValidator(EntityType type) {
-            Validator v = null;
-            validators.TryGetValue(EntityTypeHelper.GetBaseType(type), out v);
-            return v ?? nullValidator;
+            Validator validator = null;
+            validators.TryGetValue(EntityTypeHelper.GetBaseType(type), out validator);
+            return validator ?? nullValidator;
         }
 
         private static int ElementCount(ICircuitEntityBehaviour entity) {
