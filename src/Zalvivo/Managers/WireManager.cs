@@ -493,15 +493,15 @@ namespace Zalvivo.Managers
 
         Ground AddGround(ICircuitEntityBehaviour entity, Point offset, Point dir)
         {
-            var g = AddCircuitElement<Ground>(entity.Data.VirtualCoord + offset, dir, entity);
-            grounds.Add(g);
-            return g;
+            var ground = AddCircuitElement<Ground>(entity.Data.VirtualCoord + offset, dir, entity);
+            grounds.Add(ground);
+            return ground;
         }
 
-        void RemoveGround(Ground g)
+        void RemoveGround(Ground ground)
         {
-            modules.simulator.Circuit.RemoveElement(g);
-            grounds.Remove(g);
+            modules.simulator.Circuit.RemoveElement(ground);
+            grounds.Remove(ground);
         }
 
         /// <summary>
@@ -513,10 +513,10 @@ namespace Zalvivo.Managers
             var pos = entity.Data.VirtualCoord + offset;
             for (int i = grounds.Count - 1; i >= 0; i--)
             {
-                Ground g = grounds[i];
-                if (g.XFromUnMult == pos.x && g.YFromUnMult == pos.y)
+                Ground ground = grounds[i];
+                if (ground.XFromUnMult == pos.x && ground.YFromUnMult == pos.y)
                 {
-                    modules.simulator.Circuit.RemoveElement(g);
+                    modules.simulator.Circuit.RemoveElement(ground);
                     grounds.RemoveAt(i);
                 }
             }
@@ -619,28 +619,28 @@ namespace Zalvivo.Managers
                 case EntityType.CABLE:
                     {
                         var cable = circuitEntity as Behaviours.Entities.CableBehaviour;
-                        Resistor r;
+                        Resistor resistor;
                         foreach (var element in elements)
                         {
-                            r = element as Resistor;
-                            if (r == null)
+                            resistor = element as Resistor;
+                            if (resistor == null)
                                 continue;
 
-                            cable.resistors.Remove(r);
+                            cable.resistors.Remove(resistor);
                         }
                     }
                     break;
                 case EntityType.TRANSFORMER:
                     {
                         var transformer = circuitEntity as Behaviours.Entities.TransformerBehaviour;
-                        Resistor r;
+                        Resistor resistor;
                         foreach (var element in elements)
                         {
-                            r = element as Resistor;
-                            if (r == null)
+                            resistor = element as Resistor;
+                            if (resistor == null)
                                 continue;
 
-                            transformer.resistors.Remove(r);
+                            transformer.resistors.Remove(resistor);
                         }
                     }
                     break;
@@ -698,7 +698,7 @@ namespace Zalvivo.Managers
         {
             // Any neighbour found is recorded on both sides, even if the wire already existed and
             // no new resistor was made.
-            Resistor r = AddWire(neighbour.Data.VirtualCoord, entity.Data.VirtualCoord, entity);
+            Resistor resistor = AddWire(neighbour.Data.VirtualCoord, entity.Data.VirtualCoord, entity);
 
             if (!entity.Connections.Contains(neighbour))
                 entity.Connections.Add(neighbour);
@@ -707,22 +707,22 @@ namespace Zalvivo.Managers
 
             // A null resistor means this wire already exists, so it was already added to both
             // resistor lists and must not be added twice.
-            if (r == null)
+            if (resistor == null)
                 return;
 
-            AddResistor(entity, r);
-            AddResistor(neighbour, r);
+            AddResistor(entity, resistor);
+            AddResistor(neighbour, resistor);
         }
 
-        void AddResistor(ICircuitEntityBehaviour entity, Resistor r)
+        void AddResistor(ICircuitEntityBehaviour entity, Resistor resistor)
         {
             switch (entity.Data.Type.GetBaseType())
             {
                 case EntityType.CABLE:
-                    (entity as Behaviours.Entities.CableBehaviour).resistors.Add(r);
+                    (entity as Behaviours.Entities.CableBehaviour).resistors.Add(resistor);
                     break;
                 case EntityType.TRANSFORMER:
-                    (entity as Behaviours.Entities.TransformerBehaviour).resistors.Add(r);
+                    (entity as Behaviours.Entities.TransformerBehaviour).resistors.Add(resistor);
                     break;
             }
         }
@@ -737,17 +737,17 @@ namespace Zalvivo.Managers
             // Resistors are removed from the neighbour's list only when the neighbour is a cable.
             Behaviours.Entities.CableBehaviour cable = neighbour as Behaviours.Entities.CableBehaviour;
 
-            Resistor r;
+            Resistor resistor;
             foreach (var element in elements)
             {
-                r = element as Resistor;
+                resistor = element as Resistor;
                 if (cable == null)
                     continue;
 
-                if (r == null)
+                if (resistor == null)
                     continue;
 
-                cable.resistors.Remove(r);
+                cable.resistors.Remove(resistor);
             }
         }
 
