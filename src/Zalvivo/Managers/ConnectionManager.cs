@@ -36,19 +36,19 @@ namespace Zalvivo.Managers
 			}
 		}
 
-		public void RemoveConnection(ICircuitEntityBehaviour circuitEntity, Point rm)
+		public void RemoveConnection(ICircuitEntityBehaviour circuitEntity, Point removedCoord)
 		{
 			if (circuitEntity == null)
 			{
 				return;
 			}
-			int num = circuitEntity.Data.Connections.Length;
-			for (int i = 0; i < num; i++)
+			int connectionCount = circuitEntity.Data.Connections.Length;
+			for (int i = 0; i < connectionCount; i++)
 			{
 				Point point = circuitEntity.Data.Connections[i];
 				// Stored offsets are relative, so Coord is added before comparing with the
 				// absolute point. Every matching slot is cleared.
-				if (point + circuitEntity.Data.Coord == rm)
+				if (point + circuitEntity.Data.Coord == removedCoord)
 				{
 					circuitEntity.Data.Connections[i] = Point.zero;
 				}

@@ -211,9 +211,9 @@ namespace Zalvivo.Managers
                 // temporary ground added earlier on its members is taken out again.
                 if (hasProducers && hasConsumers)
                 {
-                    foreach (ICircuitEntityBehaviour dup in dummyCurrents)
+                    foreach (ICircuitEntityBehaviour entity in dummyCurrents)
                     {
-                        RemoveDummySource(dup);
+                        RemoveDummySource(entity);
                     }
                 }
                 else if (!hasProducers && !hasConsumers)
@@ -322,28 +322,28 @@ namespace Zalvivo.Managers
         {
             if (sweden.CircuitElmProd != null)
                 return;
-            Point dir = sweden.Data.VirtualCoord;
+            Point coord = sweden.Data.VirtualCoord;
 
             RemoveGround(sweden, Point.one);
             RemoveDummySource(sweden);
             AddGround(sweden, Point.one, Point.one);
             RemoveCircuitElement<ResistorPower>(sweden.CircuitElmCons);
             sweden.CircuitElmCons = null;
-            sweden.CircuitElmProd = AddCircuitElement<Current>(dir, Point.one, sweden);
+            sweden.CircuitElmProd = AddCircuitElement<Current>(coord, Point.one, sweden);
         }
 
         void PowerOnSwedenCons(Behaviours.Entities.SwedenBehaviour sweden)
         {
             if (sweden.CircuitElmCons != null)
                 return;
-            Point dir = sweden.Data.VirtualCoord;
+            Point coord = sweden.Data.VirtualCoord;
 
             RemoveGround(sweden, Point.one);
             RemoveDummySource(sweden);
             AddGround(sweden, Point.one, Point.one);
             RemoveCircuitElement<Current>(sweden.CircuitElmProd);
             sweden.CircuitElmProd = null;
-            sweden.CircuitElmCons = AddCircuitElement<ResistorPower>(dir, Point.one, sweden);
+            sweden.CircuitElmCons = AddCircuitElement<ResistorPower>(coord, Point.one, sweden);
             // The consumer load is set to a nominal voltage of 0.1, the same value normal
             // consumers use.
             sweden.CircuitElmCons.NominalVoltage = 0.1f;
@@ -386,10 +386,10 @@ namespace Zalvivo.Managers
         /// </summary>
         void PowerOnProducer(IProducer producer)
         {
-            var e = producer as ICircuitEntityBehaviour;
+            var circuitEntity = producer as ICircuitEntityBehaviour;
 
-            var ground = AddGround(e, Point.one, Point.one);
-            producer.CircuitElement = AddCircuitElement<Current>(producer.Data.VirtualCoord, Point.one, e);
+            AddGround(circuitEntity, Point.one, Point.one);
+            producer.CircuitElement = AddCircuitElement<Current>(producer.Data.VirtualCoord, Point.one, circuitEntity);
             // Production tension is reset so the new source starts from its initial state, not the
             // value from before it was switched off.
             producer.ProductionTension.Reset();
@@ -397,27 +397,27 @@ namespace Zalvivo.Managers
 
         void PowerOffProducer(IProducer producer)
         {
-            var e = producer as ICircuitEntityBehaviour;
-            RemoveGround(e, Point.one);
-            RemoveDummySource(e);
+            var circuitEntity = producer as ICircuitEntityBehaviour;
+            RemoveGround(circuitEntity, Point.one);
+            RemoveDummySource(circuitEntity);
             RemoveCircuitElement<Current>(producer.CircuitElement);
             producer.CircuitElement = null;
         }
 
         void PowerOnConsumer(IConsumer consumer)
         {
-            var e = consumer as ICircuitEntityBehaviour;
-            var ground = AddGround(e, Point.one, Point.one);
+            var circuitEntity = consumer as ICircuitEntityBehaviour;
+            AddGround(circuitEntity, Point.one, Point.one);
 
-            consumer.CircuitElement = AddCircuitElement<ResistorPower>(consumer.Data.VirtualCoord, Point.one, e);
+            consumer.CircuitElement = AddCircuitElement<ResistorPower>(consumer.Data.VirtualCoord, Point.one, circuitEntity);
             consumer.CircuitElement.NominalVoltage = 0.1f;
         }
 
         void PowerOffConsumer(IConsumer consumer)
         {
-            var e = consumer as ICircuitEntityBehaviour;
-            RemoveGround(e, Point.one);
-            RemoveDummySource(e);
+            var circuitEntity = consumer as ICircuitEntityBehaviour;
+            RemoveGround(circuitEntity, Point.one);
+            RemoveDummySource(circuitEntity);
             RemoveCircuitElement<ResistorPower>(consumer.CircuitElement);
             consumer.CircuitElement = null;
         }
@@ -452,10 +452,9 @@ namespace Zalvivo.Managers
                 return;
 
             //remove wire going from 'cable' and 'neighbour'
-            Circuit s = circuit;
             // Only the single wire between the cable and the chosen neighbour is removed; the
             // cable's other links stay in place.
-            CircuitElement wire = s.GetElement(cable.Data.VirtualCoord.x, cable.Data.VirtualCoord.y, neighbour.Data.VirtualCoord.x, neighbour.Data.VirtualCoord.y);
+            CircuitElement wire = circuit.GetElement(cable.Data.VirtualCoord.x, cable.Data.VirtualCoord.y, neighbour.Data.VirtualCoord.x, neighbour.Data.VirtualCoord.y);
             circuit.RemoveElement(wire);
             DisconnectNeighbour(neighbour, cable, new List<CircuitElement>() { wire });
 
@@ -494,15 +493,15 @@ namespace Zalvivo.Managers
 
         Ground AddGround(ICircuitEntityBehaviour entity, Point offset, Point dir)
         {
-            var g = AddCircuitElement<Ground>(entity.Data.VirtualCoord + offset, dir, entity);
-            grounds.Add(g);
-            return g;
+            var ground = AddCircuitElement<Ground>(entity.Data.VirtualCoord + offset, dir, entity);
+            grounds.Add(ground);
+            return ground;
         }
 
-        void RemoveGround(Ground g)
+        void RemoveGround(Ground ground)
         {
-            modules.simulator.Circuit.RemoveElement(g);
-            grounds.Remove(g);
+            modules.simulator.Circuit.RemoveElement(ground);
+            grounds.Remove(ground);
         }
 
         /// <summary>
@@ -514,10 +513,10 @@ namespace Zalvivo.Managers
             var pos = entity.Data.VirtualCoord + offset;
             for (int i = grounds.Count - 1; i >= 0; i--)
             {
-                Ground g = grounds[i];
-                if (g.XFromUnMult == pos.x && g.YFromUnMult == pos.y)
+                Ground ground = grounds[i];
+                if (ground.XFromUnMult == pos.x && ground.YFromUnMult == pos.y)
                 {
-                    modules.simulator.Circuit.RemoveElement(g);
+                    modules.simulator.Circuit.RemoveElement(ground);
                     grounds.RemoveAt(i);
                 }
             }
@@ -527,17 +526,17 @@ namespace Zalvivo.Managers
         /// A consumer gets a current source one cell to the right plus a ground there, so its load
         /// has something to draw from; any other entity only gets a ground on its own cell.
         /// </summary>
-        DummyGround AddDummySource(ICircuitEntityBehaviour p)
+        DummyGround AddDummySource(ICircuitEntityBehaviour circuitEntity)
         {
             //dummy for consumers
-            Messenger.Dispatch(new NEntityDisconnectedFromCircuit { entity = p });
-            var cons = p.Data.Type.HasTag(EntityType.CONSUMER);
-            if (cons)
+            Messenger.Dispatch(new NEntityDisconnectedFromCircuit { entity = circuitEntity });
+            var isConsumer = circuitEntity.Data.Type.HasTag(EntityType.CONSUMER);
+            if (isConsumer)
             {
                 return new DummyGround
                 {
-                    source = AddCircuitElement<Current>(p.Data.VirtualCoord + Point.right, Point.left, p),
-                    ground = AddGround(p, Point.right, Point.one)
+                    source = AddCircuitElement<Current>(circuitEntity.Data.VirtualCoord + Point.right, Point.left, circuitEntity),
+                    ground = AddGround(circuitEntity, Point.right, Point.one)
                 };
             }
             else
@@ -545,7 +544,7 @@ namespace Zalvivo.Managers
                 return new DummyGround
                 {
                     source = null,
-                    ground = AddGround(p, Point.zero, Point.right)
+                    ground = AddGround(circuitEntity, Point.zero, Point.right)
                 };
             }
         }
@@ -554,18 +553,18 @@ namespace Zalvivo.Managers
         /// Does nothing when the entity has no temporary part; otherwise it removes the source if
         /// there is one, then the ground, and clears the field so later checks see it as free.
         /// </summary>
-        void RemoveDummySource(ICircuitEntityBehaviour p)
+        void RemoveDummySource(ICircuitEntityBehaviour circuitEntity)
         {
-            if (p.Ground == null)
+            if (circuitEntity.Ground == null)
                 return;
 
-            Messenger.Dispatch(new NEntityConnectedToCircuit { entity = p });
+            Messenger.Dispatch(new NEntityConnectedToCircuit { entity = circuitEntity });
 
-            if (p.Ground.source != null)
-                RemoveCircuitElement<Current>(p.Ground.source);
+            if (circuitEntity.Ground.source != null)
+                RemoveCircuitElement<Current>(circuitEntity.Ground.source);
 
-            RemoveGround(p.Ground.ground);
-            p.Ground = null;
+            RemoveGround(circuitEntity.Ground.ground);
+            circuitEntity.Ground = null;
         }
 
         /// <summary>
@@ -620,28 +619,28 @@ namespace Zalvivo.Managers
                 case EntityType.CABLE:
                     {
                         var cable = circuitEntity as Behaviours.Entities.CableBehaviour;
-                        Resistor r;
+                        Resistor resistor;
                         foreach (var element in elements)
                         {
-                            r = element as Resistor;
-                            if (r == null)
+                            resistor = element as Resistor;
+                            if (resistor == null)
                                 continue;
 
-                            cable.resistors.Remove(r);
+                            cable.resistors.Remove(resistor);
                         }
                     }
                     break;
                 case EntityType.TRANSFORMER:
                     {
                         var transformer = circuitEntity as Behaviours.Entities.TransformerBehaviour;
-                        Resistor r;
+                        Resistor resistor;
                         foreach (var element in elements)
                         {
-                            r = element as Resistor;
-                            if (r == null)
+                            resistor = element as Resistor;
+                            if (resistor == null)
                                 continue;
 
-                            transformer.resistors.Remove(r);
+                            transformer.resistors.Remove(resistor);
                         }
                     }
                     break;
@@ -699,7 +698,7 @@ namespace Zalvivo.Managers
         {
             // Any neighbour found is recorded on both sides, even if the wire already existed and
             // no new resistor was made.
-            Resistor r = AddWire(neighbour.Data.VirtualCoord, entity.Data.VirtualCoord, entity);
+            Resistor resistor = AddWire(neighbour.Data.VirtualCoord, entity.Data.VirtualCoord, entity);
 
             if (!entity.Connections.Contains(neighbour))
                 entity.Connections.Add(neighbour);
@@ -708,22 +707,22 @@ namespace Zalvivo.Managers
 
             // A null resistor means this wire already exists, so it was already added to both
             // resistor lists and must not be added twice.
-            if (r == null)
+            if (resistor == null)
                 return;
 
-            AddResistor(entity, r);
-            AddResistor(neighbour, r);
+            AddResistor(entity, resistor);
+            AddResistor(neighbour, resistor);
         }
 
-        void AddResistor(ICircuitEntityBehaviour entity, Resistor r)
+        void AddResistor(ICircuitEntityBehaviour entity, Resistor resistor)
         {
             switch (entity.Data.Type.GetBaseType())
             {
                 case EntityType.CABLE:
-                    (entity as Behaviours.Entities.CableBehaviour).resistors.Add(r);
+                    (entity as Behaviours.Entities.CableBehaviour).resistors.Add(resistor);
                     break;
                 case EntityType.TRANSFORMER:
-                    (entity as Behaviours.Entities.TransformerBehaviour).resistors.Add(r);
+                    (entity as Behaviours.Entities.TransformerBehaviour).resistors.Add(resistor);
                     break;
             }
         }
@@ -738,17 +737,17 @@ namespace Zalvivo.Managers
             // Resistors are removed from the neighbour's list only when the neighbour is a cable.
             Behaviours.Entities.CableBehaviour cable = neighbour as Behaviours.Entities.CableBehaviour;
 
-            Resistor r;
+            Resistor resistor;
             foreach (var element in elements)
             {
-                r = element as Resistor;
+                resistor = element as Resistor;
                 if (cable == null)
                     continue;
 
-                if (r == null)
+                if (resistor == null)
                     continue;
 
-                cable.resistors.Remove(r);
+                cable.resistors.Remove(resistor);
             }
         }
 
@@ -796,8 +795,8 @@ namespace Zalvivo.Managers
                     continue;
 
                 ICircuitEntityBehaviour neighbour;
-                var res = modules.entities.GetEntityAt(entity.Data.Coord + conn, out neighbour);
-                if (res && !neighbour.Data.On)
+                var found = modules.entities.GetEntityAt(entity.Data.Coord + conn, out neighbour);
+                if (found && !neighbour.Data.On)
                     continue;
 
                 count++;
