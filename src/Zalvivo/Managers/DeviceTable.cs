@@ -18,7 +18,7 @@ namespace Zalvivo.Managers {
         private Dictionary<string, DeviceInfo> table;
         private static DeviceTable instance;
         /// <summary>
-        /// This entry is never returned by any method shown here.
+        /// This entry is never returned by any method.
         /// </summary>
         private DeviceInfo editorDI = new DeviceInfo { level = 2, resolution = 1.0f };
         private DeviceInfo fallback = new DeviceInfo { level = 0, resolution = 1.0f };

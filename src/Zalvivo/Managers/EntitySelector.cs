@@ -26,7 +26,7 @@ namespace Zalvivo.Managers
 		private static List<IGameEntityBehaviour> _limitSelectionTo;
 		
 		/// <summary>
-		/// Field shown without any use in this code.
+		/// Not used.
 		/// </summary>
 		private static System.Action<Animator> oh;
 		

@@ -462,9 +462,9 @@ namespace Zalvivo.Managers
         }
 
         /// <summary>
-        /// Save temp data dataFor entity and its neighbours to be used when deleting circuitEntities.
+        /// Save temp data for entity and its neighbours to be used when deleting circuitEntities.
         /// </summary>
-        /// <param name="source">Entity to collect temp data dataFor.</param>
+        /// <param name="source">Entity to collect temp data for.</param>
         public void SaveTempDataForDelete(ICircuitEntityBehaviour source)
         {
             this._tempOldNeighbours.Clear();
@@ -1425,7 +1425,7 @@ namespace Zalvivo.Managers
                     GameObject wire = this.SearchForWire(cable, target.GetGameObject().name);
                     if (wire != null)
                     {
-                        // Remove wire dependency dataFor 'cableBehaviour' and the 'target' entity.
+                        // Remove wire dependency for 'cableBehaviour' and the 'target' entity.
                         wire.transform.DOKill();
                         cable.Wires.Remove(wire);
                         UnityEngine.Object.DestroyImmediate(wire);
@@ -1440,7 +1440,7 @@ namespace Zalvivo.Managers
                     {
                         Transform targetMesh = target.GetGameObject().transform.Find("Mesh");
 
-                        // Remove wire dependency dataFor 'cableBehaviour' and the 'target' entity.
+                        // Remove wire dependency for 'cableBehaviour' and the 'target' entity.
                         wire.transform.DOKill();
                         target.Wires.Remove(wire);
                         UnityEngine.Object.DestroyImmediate(wire);
@@ -1474,7 +1474,7 @@ namespace Zalvivo.Managers
         }
 
         /// <summary>
-        /// Searchs the given source (which should be a parent) for wires and tries to find a match dataFor nameStr.
+        /// Searchs the given source (which should be a parent) for wires and tries to find a match for nameStr.
         /// </summary>
         /// <returns>The for wire.</returns>
         /// <param name="source">Source.</param>
@@ -1502,7 +1502,7 @@ namespace Zalvivo.Managers
         }
 
         /// <summary>
-        /// Removes the wires dependency dataFor the wireHolder, found within the source and removes all wires connected to the source.
+        /// Removes the wires dependency for the wireHolder, found within the source and removes all wires connected to the source.
         /// </summary>
         /// <param name="source">Source.</param>
         private void RemoveWires(ICircuitEntityBehaviour source, bool isRemoved)
@@ -1526,7 +1526,7 @@ namespace Zalvivo.Managers
             CableBehaviour cable = source as CableBehaviour;
             if (cable != null && isRemoved)
             {
-                // Remove wires dependency dataFor the wireHolder, found within the cable and removes all wires connected to the cable.
+                // Remove wires dependency for the wireHolder, found within the cable and removes all wires connected to the cable.
                 if (this._cableRotation.ContainsKey(cable))
                 {
                     this._cableRotation.Remove(cable);
@@ -1649,7 +1649,7 @@ namespace Zalvivo.Managers
         /// This will connect entities to each other, and setup entities to belong to one 'corrent' line.
         /// Main use is when placing a new entity, old lines will be overridden and cleared in a 'Find &amp; Axe' matter.
         /// </summary>
-        /// <param name="entity">Entity to save linedata dataFor.</param>
+        /// <param name="entity">Entity to save linedata for.</param>
         /// <param name="prevEntity">Entity's previous neighbour.</param>
         /// <param name="lineData">Line data.</param>
         private void ConnectLineSegments(ICircuitEntityBehaviour entity, ICircuitEntityBehaviour prevEntity, LineData lineData)
