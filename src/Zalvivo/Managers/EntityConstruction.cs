@@ -528,8 +528,8 @@ namespace Zalvivo.Managers
 
 
         /// <summary>
-        /// Returns false when neighbourType with buildSize would not be a valid build. Here buildSize is a build size: NONE
-        /// means a transformer, anything else means a cable of that size. A transformer is rejected
+        /// Returns false when building buildSize next to neighbourType would not be valid. A buildSize
+        /// of NONE means a transformer, anything else means a cable of that size. A transformer is rejected
         /// next to a plain transformer. A cable is rejected next to a cable of another size. Types
         /// with different bases always pass.
         /// </summary>
